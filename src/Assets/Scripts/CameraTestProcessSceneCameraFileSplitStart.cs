@@ -1,0 +1,18 @@
+using UnityEngine;
+
+public class CameraTestProcessSceneCameraFileSplitStart : MonoBehaviour
+{
+    // Start is called before the first frame update
+    void Start()
+    {
+        
+    }
+
+    // Update is called once per frame
+    void Update()
+    {
+        
+    }
+
+    
+}

@@ -1,0 +1,84 @@
+using UnityEngine;
+using System;
+using System.IO;
+using System.Diagnostics;
+using System.Text.RegularExpressions;
+using Debug = UnityEngine.Debug;
+
+public class ImportToUnrealSystem
+{
+    public string BatLocation { get; set; }
+    public string UnrealLocation { get; set; }
+    public string ProjectLocation { get; set; }
+    public string MapLocation { get; set; }
+    public string PythonScript { get; set; }
+
+    public ImportToUnrealSystem(string batLocation, string unrealLocation, string projectLocation, string mapLocation, string pythonScript)
+    {
+        batLocation = batLocation.Replace("\\", "/");
+        this.BatLocation = batLocation;
+
+        string temp = unrealLocation.Trim();
+        temp = temp.Replace("\\", "/");
+        temp = temp + "/Engine/Binaries/Win64/UnrealEditor.exe";
+        UnrealLocation = temp;
+        this.ProjectLocation = projectLocation.Replace("\\", "/");
+        this.MapLocation = mapLocation.Replace("\\", "/");
+        this.PythonScript = pythonScript.Replace("\\", "/");
+    }
+
+    public void RunImportToUnrealSystem()
+    {
+        try
+        {
+            // Ensure Directory Exists
+            string directory = Path.GetDirectoryName(BatLocation);
+            if (!Directory.Exists(directory))
+            {
+                Directory.CreateDirectory(directory);
+            }
+
+            // Write Bat File
+            string file = Path.Combine(directory, "RunImportToUnrealSystem.bat");
+            string command = "\"" + UnrealLocation + "\" \"" + ProjectLocation + "\" \"" + MapLocation + "\" -ExecCmds=\"py '" + PythonScript + "'\" -nosound -unattended -usefixedtimestep 24";
+            command = CleanInput(command);
+            File.WriteAllText(file, command);
+
+            // Execute Bat File
+            ProcessStartInfo startInfo = new ProcessStartInfo("cmd.exe", "/c \"" + file + "\"")
+            {
+                RedirectStandardOutput = true,
+                UseShellExecute = false,
+                CreateNoWindow = true
+            };
+
+            Process process = new Process()
+            {
+                StartInfo = startInfo
+            };
+            process.Start();
+
+            process.WaitForExit();
+        }
+        catch (Exception ex)
+        {
+            Debug.Log("Error during execution: " + ex.Message);
+        }
+    }
+
+    string CleanInput(string strIn)
+    {
+        // Replace invalid characters with empty strings.
+        try
+        {
+            return Regex.Replace(strIn, @"[^\x00-\x7F]", string.Empty);
+        }
+        // If we timeout when replacing invalid characters, 
+        // we should return Empty.
+        catch (RegexMatchTimeoutException)
+        {
+            return String.Empty;
+        }
+    }
+
+}

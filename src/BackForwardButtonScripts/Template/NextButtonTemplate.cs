@@ -1,0 +1,20 @@
+using UnityEngine;
+using UnityEngine.UI;
+using TMPro;
+
+public class NextButtonTemplate : MonoBehaviour
+{
+    public GameObject OriginalPrefab;
+    public GameObject NewPrefab;
+
+    void Start()
+    {
+        GetComponent<Button>().onClick.AddListener(Next);
+    }
+
+    void Next()
+    {
+        NewPrefab.SetActive(true);
+        OriginalPrefab.SetActive(false);
+    }
+}

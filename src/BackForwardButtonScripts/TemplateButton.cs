@@ -1,0 +1,11 @@
+using UnityEngine;
+using UnityEngine.SceneManagement;
+
+public class TemplateButton : MonoBehaviour
+{
+    public GameObject TheTemplateButton;
+    void Start()
+    {
+
+    }
+}

@@ -1,0 +1,11 @@
+using UnityEngine;
+using UnityEngine.SceneManagement;
+
+public class TextureButton : MonoBehaviour
+{
+    public GameObject TheTextureButton;
+    void Start()
+    {
+
+    }
+}
