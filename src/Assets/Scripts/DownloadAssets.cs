@@ -1,0 +1,8 @@
+using UnityEngine;
+
+public class DownloadAssets : MonoBehaviour
+{
+    public void DownloadThings(GameObject ProjectLocationPanel)
+    {
+    }
+}

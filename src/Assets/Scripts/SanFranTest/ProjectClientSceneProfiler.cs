@@ -1,0 +1,8 @@
+using UnityEngine;
+
+public class ProjectClientSceneProfiler : MonoBehaviour
+{
+    public void ProfilingProgressBar()
+    {
+    }
+}
