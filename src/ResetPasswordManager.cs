@@ -8,7 +8,7 @@ public class ResetPasswordManager : MonoBehaviour
     public GameObject EmailInput;
     public GameObject SubmitButton;
     // URL of the password reset API (placeholder value)
-    private string resetPasswordApiUrl = "server url";
+    [SerializeField] private string resetPasswordApiUrl = "server url";
 
     void Start()
     {

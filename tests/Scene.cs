@@ -45,14 +45,18 @@ public static class Scene
         return go;
     }
 
-    public static GameObject Manager(string whatAreWeDoing = "project")
+    public static GameObject Manager(string whatAreWeDoing = "project", PlatformServer server = null)
     {
-        GameObject manager = new GameObject("Manager");
-        LoadManager load = manager.AddComponent<LoadManager>();
-        load.self = manager;
-        load.whatAreWeDoing = whatAreWeDoing;
-        manager.AddComponent<ApiSystem>();
-        manager.AddComponent<findUnreal>();
-        return manager;
+        return LoginCanvas.Manager(whatAreWeDoing, server == null ? "http://127.0.0.1:9" : server.Url);
+    }
+
+    // The seeded user, logged in through ApiSystem.LoginTesting.
+    public static ApiSystem LoggedIn(UnityHost host, PlatformServer server)
+    {
+        ApiSystem api = null;
+        host.Build(() => api = Manager("project", server).GetComponent<ApiSystem>());
+        api.LoginTesting("demo.user@mail.example", "password");
+        Assert.True(host.RunUntil(() => !string.IsNullOrEmpty(api.oneTimeLogin)));
+        return api;
     }
 }

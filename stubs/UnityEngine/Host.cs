@@ -275,10 +275,11 @@ namespace UnityEngine
                 {
                     DestroyNow(child.gameObject);
                 }
-                foreach (Component c in go.components.ToList())
+                foreach (Component c in go.components.Skip(1).ToList())
                 {
                     DestroyNow(c);
                 }
+                go.transform.destroyed = true;
                 if (go.transform.parent != null)
                 {
                     go.transform.parent.children.Remove(go.transform);

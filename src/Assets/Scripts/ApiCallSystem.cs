@@ -6,7 +6,7 @@ using TMPro;
 
 public class ApiCallSystem : MonoBehaviour
 {
-    private string apiUrl = "whatever the url is";
+    [SerializeField] private string apiUrl = "whatever the url is";
 
     public void StartSomeoneClickedApiCall(GameObject emailInput, GameObject passwordInput, GameObject errorPopup, GameObject checking, GameObject loginSuccessful, GameObject submitErrorButton)
     {

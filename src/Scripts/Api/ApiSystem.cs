@@ -48,7 +48,9 @@ public class ApiSystem : MonoBehaviour
     public event Action<bool> OnPasswordResetComplete;
 
     // Start is called before the first frame update
-    string apiURL = "https://platform.example/applicationapi/v1";
+    public string serverURL = "https://platform.example";
+    public string processingFilesURL = "http://192.168.14.23";
+    string apiURL => serverURL + "/applicationapi/v1";
     void Start()
     {
         theManager = gameObject;
@@ -372,7 +374,7 @@ public class ApiSystem : MonoBehaviour
             yield return new WaitForEndOfFrame();
         }
 
-        const string baseUrl = "https://platform.example/applicationapi/";
+        string baseUrl = serverURL + "/applicationapi/";
         var fullUrl = $"{baseUrl}users/{userID}/company/{companyID}/subscription?one_time_token={oneTimeLogin}";
 
         using (var www = UnityWebRequest.Get(fullUrl))
@@ -1091,7 +1093,7 @@ public class ApiSystem : MonoBehaviour
 
     private IEnumerator GetResponseCallLogin(string email, string password)
     {
-        string url = $"https://platform.example/applicationapi/v1/login/";
+        string url = $"{serverURL}/applicationapi/v1/login/";
         url += "?email=" + UnityWebRequest.EscapeURL(email);
         url += "&password=" + UnityWebRequest.EscapeURL(password);
 
@@ -1125,7 +1127,7 @@ public class ApiSystem : MonoBehaviour
             yield return new WaitForSeconds(5f);
         }
         int userIDInt = int.Parse(userID);
-        string url = $"https://platform.example/applicationapi/users/{userIDInt}/company";
+        string url = $"{serverURL}/applicationapi/users/{userIDInt}/company";
         url += "?one_time_token=" + UnityWebRequest.EscapeURL(oneTimeLogin);
 
         using (UnityWebRequest webRequest = UnityWebRequest.Get(url))
@@ -1159,7 +1161,7 @@ public class ApiSystem : MonoBehaviour
 
     private IEnumerator UploadProfilerCoroutine(string userID, string oneTimeToken, string version, string location, string stageName, string fileLocation)
     {
-        string url = $"https://platform.example/applicationapi/v1/apps/unreal-engine-profiler/upload";
+        string url = $"{serverURL}/applicationapi/v1/apps/unreal-engine-profiler/upload";
         int userIDInt = int.Parse(userID);
 
         WWWForm form = new WWWForm();
@@ -1175,7 +1177,6 @@ public class ApiSystem : MonoBehaviour
         using (UnityWebRequest webRequest = UnityWebRequest.Post(url, form))
         {
             webRequest.SetRequestHeader("Accept", "application/json");
-            webRequest.SetRequestHeader("Content-Type", "multipart/form-data");
 
             yield return webRequest.SendWebRequest();
 
@@ -1215,7 +1216,7 @@ public class ApiSystem : MonoBehaviour
         int companyIDint = int.Parse(companyID);
 
         string productPath = "users/" + $"{userIDInt}/" + "company/" + $"{companyIDint}/" + "products";
-        string url = $"https://platform.example/applicationapi/{productPath}";
+        string url = $"{serverURL}/applicationapi/{productPath}";
 
 
         url += "?one_time_token=" + UnityWebRequest.EscapeURL(oneTimeToken);
@@ -1261,7 +1262,7 @@ public class ApiSystem : MonoBehaviour
         // Process user workflow
         yield return StartCoroutine(theManager.GetComponent<ApiSystem>().ChargeUser($"{productIDint}", "process", $"{thisProjectID}"));
 
-        string url = $"https://platform.example/applicationapi/users/{userIDInt}/company/{companyIDint}/products/{productIDint}/projects";
+        string url = $"{serverURL}/applicationapi/users/{userIDInt}/company/{companyIDint}/products/{productIDint}/projects";
         url += "?one_time_token=" + UnityWebRequest.EscapeURL(oneTimeToken);
         url += "&project_name=" + UnityWebRequest.EscapeURL(projectName);
 
@@ -1298,7 +1299,7 @@ public class ApiSystem : MonoBehaviour
 
 
 
-        string url = $"https://platform.example/applicationapi/users/{userIDInt}/company/{companyIDInt}/products/{productIDInt}/projects/{projectIDInt}/assets";
+        string url = $"{serverURL}/applicationapi/users/{userIDInt}/company/{companyIDInt}/products/{productIDInt}/projects/{projectIDInt}/assets";
         url += "?one_time_token=" + UnityWebRequest.EscapeURL(oneTimeToken);
         url += "&asset_name=" + UnityWebRequest.EscapeURL(assetName);
         url += $"&asset_version_number={assetVersionNumberInt}";
@@ -1346,7 +1347,7 @@ public class ApiSystem : MonoBehaviour
 
 
 
-        string url = $"https://platform.example/applicationapi/users/{userIDInt}/company/{companyIDInt}/products/{productIDInt}/projects/{projectIDInt}/assets/{assetIDInt}/lods";
+        string url = $"{serverURL}/applicationapi/users/{userIDInt}/company/{companyIDInt}/products/{productIDInt}/projects/{projectIDInt}/assets/{assetIDInt}/lods";
         url += "?one_time_token=" + UnityWebRequest.EscapeURL(oneTimeToken);
         url += $"&lod_number={lodNumberInt}";
         url += "&lod_name=" + UnityWebRequest.EscapeURL(lodName);
@@ -1388,7 +1389,7 @@ public class ApiSystem : MonoBehaviour
 
         foreach (var process in processInfo.Keys)
         {
-            string url = $"https://platform.example/applicationapi/users/{userIDInt}/company/{companyIDInt}/products/{productIDInt}/projects/{projectIDInt}/assets/{assetIDInt}/lods/{lodIDInt}/Processes";
+            string url = $"{serverURL}/applicationapi/users/{userIDInt}/company/{companyIDInt}/products/{productIDInt}/projects/{projectIDInt}/assets/{assetIDInt}/lods/{lodIDInt}/Processes";
             url += "?one_time_token=" + UnityWebRequest.EscapeURL(oneTimeToken);
 
 
@@ -1594,7 +1595,7 @@ public class ApiSystem : MonoBehaviour
             {
                 var textureInfo = (Dictionary<string, string>)processInfo[process];
 
-                url = $"https://platform.example/applicationapi/users/{userIDInt}/company/{companyIDInt}/products/{productIDInt}/projects/{projectIDInt}/assets/{assetIDInt}/lods/{lodIDInt}/Texture";
+                url = $"{serverURL}/applicationapi/users/{userIDInt}/company/{companyIDInt}/products/{productIDInt}/projects/{projectIDInt}/assets/{assetIDInt}/lods/{lodIDInt}/Texture";
                 url += "?one_time_token=" + UnityWebRequest.EscapeURL(oneTimeToken);
 
 
@@ -1653,7 +1654,7 @@ public class ApiSystem : MonoBehaviour
         int productIDInt = int.Parse(productID);
         int projectIDInt = int.Parse(projectID);
         int assetIDInt = int.Parse(assetID);
-        string url = $"https://platform.example/applicationapi/users/{userIDInt}/company/{companyIDInt}/products/{productIDInt}/projects/{projectIDInt}/assets/{assetIDInt}/" + $"?one_time_token={oneTimeLogin}";
+        string url = $"{serverURL}/applicationapi/users/{userIDInt}/company/{companyIDInt}/products/{productIDInt}/projects/{projectIDInt}/assets/{assetIDInt}/" + $"?one_time_token={oneTimeLogin}";
 
 
 
@@ -1701,7 +1702,7 @@ public class ApiSystem : MonoBehaviour
         int userIDInt = int.Parse(userIDstring);
         int companyIDint = int.Parse(companyIDstring);
 
-        string url = $"https://platform.example/applicationapi/users/{userIDInt}/company/{companyIDint}" + $"?one_time_token={one_time_token}";
+        string url = $"{serverURL}/applicationapi/users/{userIDInt}/company/{companyIDint}" + $"?one_time_token={one_time_token}";
 
         UnityWebRequest webRequest = UnityWebRequest.Get(url);
 
@@ -1739,7 +1740,7 @@ public class ApiSystem : MonoBehaviour
 
         string productPath = "users/" + $"{thisUserID}/" + "company/" + $"{companyID}/" + "products/" + product_id + "/" + "projects/" + project_id + "/" + $"assets/{thisAssetID}" + $"?one_time_token={one_time_token}";
 
-        using (UnityWebRequest webRequest = UnityWebRequest.Get($"https://platform.example/applicationapi/{productPath}"))
+        using (UnityWebRequest webRequest = UnityWebRequest.Get($"{serverURL}/applicationapi/{productPath}"))
         {
             yield return webRequest.SendWebRequest();
 
@@ -1786,7 +1787,7 @@ public class ApiSystem : MonoBehaviour
 
     public void DownloadAsset(string companyName, int companyID, string productName, int productID, string projectName, int projectID, string assetName, int assetID, int userID, int lodNumber, string localPath)
     {
-        string ftpDonePath = $"http://192.168.14.23/processingFiles/ftp/{companyName}_{companyID}/{productName}_{productID}/{projectName}_{projectID}/{assetName}_{assetID}/{lodNumber}_{userID}/DONE";
+        string ftpDonePath = $"{processingFilesURL}/processingFiles/ftp/{companyName}_{companyID}/{productName}_{productID}/{projectName}_{projectID}/{assetName}_{assetID}/{lodNumber}_{userID}/DONE";
         StartCoroutine(DownloadFolder(ftpDonePath, localPath));
     }
 
@@ -2156,7 +2157,7 @@ public class ApiSystem : MonoBehaviour
 
     private IEnumerator GetUserNameCoroutine()
     {
-        string url = $"https://platform.example/applicationapi/v1/users/{userID}?one_time_token={oneTimeLogin}";
+        string url = $"{serverURL}/applicationapi/v1/users/{userID}?one_time_token={oneTimeLogin}";
 
         using (UnityWebRequest request = UnityWebRequest.Get(url))
         {
