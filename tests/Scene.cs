@@ -2,6 +2,7 @@
 // scene file would hold.
 using System;
 using System.IO;
+using System.Reflection;
 using TMPro;
 using UnityEngine;
 using UnityEngine.UI;
@@ -58,5 +59,63 @@ public static class Scene
         api.LoginTesting("demo.user@mail.example", "password");
         Assert.True(host.RunUntil(() => !string.IsNullOrEmpty(api.oneTimeLogin)));
         return api;
+    }
+
+    private static readonly Type[] uiTypes = { typeof(GameObject), typeof(TMP_InputField), typeof(TMP_Text), typeof(TextMeshProUGUI), typeof(TMP_Dropdown), typeof(Button), typeof(Slider), typeof(Toggle), typeof(Image), typeof(VerticalLayoutGroup) };
+
+    // Fills a component's unset UI fields as a scene would: each with a child object named after the
+    // field, holding text, input field, button, image and slider; theCanvas and theManager by name.
+    public static T Wire<T>(T component, GameObject canvas = null) where T : Component
+    {
+        for (Type t = component.GetType(); t != typeof(MonoBehaviour); t = t.BaseType)
+        {
+            foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+            {
+                if (Array.IndexOf(uiTypes, f.FieldType) < 0 || (UnityEngine.Object)f.GetValue(component))
+                {
+                    continue;
+                }
+                GameObject value = f.Name == "theCanvas" || f.Name == "projectScannerCanvas" ? canvas : f.Name == "theManager" ? GameObject.Find("Manager") : null;
+                if (value == null)
+                {
+                    value = Object(f.Name, component.transform);
+                    value.AddComponent<TextMeshProUGUI>();
+                    value.AddComponent<TMP_InputField>();
+                    value.AddComponent<Button>();
+                    value.AddComponent<Image>();
+                    value.AddComponent<Slider>();
+                    if (f.FieldType != typeof(GameObject))
+                    {
+                        value.AddComponent(f.FieldType == typeof(TMP_Text) ? typeof(TextMeshProUGUI) : f.FieldType);
+                    }
+                }
+                f.SetValue(component, f.FieldType == typeof(GameObject) ? value : (object)value.GetComponent(f.FieldType));
+            }
+        }
+        return component;
+    }
+
+    public static T Add<T>(GameObject target, GameObject canvas) where T : Component
+    {
+        return Wire(target.AddComponent<T>(), canvas);
+    }
+
+    // The ProjectScanner canvas, its screens and the components on them.
+    public static WhereToGoBackToProjectScanner ProjectScanner()
+    {
+        GameObject canvas = Object("ProjectScannerCanvas");
+        WhereToGoBackToProjectScanner where = Add<WhereToGoBackToProjectScanner>(canvas, canvas);
+        where.thisCanvas = canvas;
+        Add<SetDefaultButtons>(where.DownloadSystem, canvas);
+        Add<ProjectProfiling>(where.SystemProfiling, canvas);
+        Add<ProjectClientSceneProfiler>(where.ProjectProfiling, canvas);
+        Add<GetAllTheProfilesAvalable>(where.OutputScreen, canvas);
+        Add<Upload>(where.UploadAddNewProject, canvas);
+        Add<PopulateAssetsToOptimize>(where.SelectAssets, canvas);
+        DownloadAssets download = Add<DownloadAssets>(Object("Next", where.ProjectLocationPanel.transform), canvas);
+        download.DownloadSystem = where.DownloadSystem;
+        ApiCall apiCall = Add<ApiCall>(canvas, canvas);
+        apiCall.Upload = where.UploadAddNewProject;
+        return where;
     }
 }

@@ -177,6 +177,10 @@ namespace UnityEngine
             bool wasActive = activeInHierarchy;
             active = value;
             bool isActive = activeInHierarchy;
+            if (UnityHost.Current.Building)
+            {
+                return;
+            }
             if (!wasActive && isActive)
             {
                 foreach (MonoBehaviour b in GetComponentsInChildren<MonoBehaviour>(true).Where(b => b.gameObject.activeInHierarchy).ToList())
@@ -203,7 +207,7 @@ namespace UnityEngine
             Component c = (Component)Activator.CreateInstance(type, true);
             c.gameObjectRef = this;
             components.Add(c);
-            if (c is MonoBehaviour b && activeInHierarchy)
+            if (c is MonoBehaviour b && activeInHierarchy && !UnityHost.Current.Building)
             {
                 b.Activate();
             }
@@ -398,7 +402,7 @@ namespace UnityEngine
                 UnityHost.Current.roots.Add(gameObject);
             }
             bool isActive = gameObject.activeInHierarchy;
-            if (wasActive != isActive)
+            if (wasActive != isActive && !UnityHost.Current.Building)
             {
                 foreach (MonoBehaviour b in gameObject.GetComponentsInChildren<MonoBehaviour>(true).ToList())
                 {
@@ -537,6 +541,19 @@ namespace UnityEngine
         }
 
         internal object Call(string method, params object[] args)
+        {
+            try
+            {
+                return Invoke(method, args);
+            }
+            catch (TargetInvocationException e)
+            {
+                Debug.LogException(e.InnerException);
+                return null;
+            }
+        }
+
+        private object Invoke(string method, object[] args)
         {
             for (Type t = GetType(); t != null && t != typeof(MonoBehaviour); t = t.BaseType)
             {

@@ -891,7 +891,7 @@ public class ApiSystem : MonoBehaviour
             try
             {
 
-                string[] versionOnly = Directory.GetFiles(theProfilerDirectory);
+                string[] versionOnly = Directory.GetFiles(theProfilerDirectory, "*.zip");
                 theDownloadedVersionString = versionOnly[^1].Split("_")[^1].Replace(".zip", "");
             }
             catch
@@ -1004,7 +1004,7 @@ public class ApiSystem : MonoBehaviour
         Debug.Log("Downloading the Latest ZIP Version");
 
         var dlreq = new UnityWebRequest(url);
-        string filePathToSaveFile = Path.Join(Application.persistentDataPath, "Profiler");
+        string filePathToSaveFile = Path.Join(Application.persistentDataPath, "Profiler", Path.GetFileName(new Uri(url).AbsolutePath));
         dlreq.downloadHandler = new DownloadHandlerFile(filePathToSaveFile);
 
         var op = dlreq.SendWebRequest();
