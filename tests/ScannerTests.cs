@@ -4,6 +4,7 @@ using TMPro;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
+using System.Linq;
 
 public class ScannerTests
 {
@@ -15,7 +16,7 @@ public class ScannerTests
     // An Unreal folder with its editor, and a user project with a map and a Saved folder.
     public static (string unreal, string project, string map) UnrealAndProject()
     {
-        string root = Path.Combine(Application.persistentDataPath, "work");
+        string root = Application.persistentDataPath;
         string unreal = Path.Combine(root, "UE_5.3");
         Directory.CreateDirectory(Path.Combine(unreal, "Engine", "Binaries", "Win64"));
         string project = Path.Combine(root, "MyGame", "MyGame.uproject");
@@ -61,6 +62,103 @@ public class ScannerTests
         Assert.True(host.RunUntil(() => asked));
         Assert.True(api.installed);
         Assert.Equal("kept", File.ReadAllText(Path.Combine(profiler, "Profiler_UE5_2.zip")));
+    }
+
+    [Fact]
+    public void J14_FindUnrealAndChooseTheLocations()
+    {
+        UnityHost host = Scene.NewHost();
+        WhereToGoBackToProjectScanner where = null;
+        FolderSearch search = null;
+        host.Build(() =>
+        {
+            Scene.Manager();
+            where = Scene.ProjectScanner();
+            search = Scene.Add<FolderSearch>(where.gameObject, where.gameObject);
+        });
+        (string unreal, string project, string map) = UnrealAndProject();
+        Assert.True(host.RunUntil(() => search.theUnrealDropdown.options.Count > 0, 120));
+        Assert.Equal("Unreal Location", search.theUnrealDropdown.options[0].text);
+        Assert.Contains(search.theUnrealDropdown.options, o => o.text == unreal);
+        Assert.Equal("Select Location Manually", search.theUnrealDropdown.options.Last().text);
+
+        GameObject panel = where.ProjectLocationPanel;
+        panel.SetActive(true);
+        addStingToLocationFromDropdownUnreal fromUnreal = panel.AddComponent<addStingToLocationFromDropdownUnreal>();
+        panel.AddComponent<OpenUnrealLocation>();
+        fromUnreal.theField = where.unrealLocation;
+        fromUnreal.theDropdown = search.theUnrealDropdown;
+        search.theUnrealDropdown.value = search.theUnrealDropdown.options.FindIndex(o => o.text == unreal);
+        fromUnreal.OnThisDropdownChanged();
+        Assert.Equal(unreal, where.unrealLocation.GetComponent<TMP_InputField>().text);
+
+        OpenProjectLocation open = where.gameObject.AddComponent<OpenProjectLocation>();
+        open.projectScannerCanvas = where.gameObject;
+        Console.SetIn(new StringReader(Path.GetDirectoryName(project) + "\n"));
+        open.theClick(where.projectLocation);
+        Assert.True(host.RunUntil(() => search.mapFileDropdown.interactable && search.projectFileDropdown.options.Count == 3 && search.mapFileDropdown.options.Count == 3));
+        Assert.Equal(Path.GetDirectoryName(project), where.projectLocation.GetComponent<TMP_InputField>().text);
+        Assert.Equal(Path.Combine("MyGame", "MyGame.uproject"), search.projectFileDropdown.options[1].text);
+        Assert.Equal(Path.Combine("Maps", "Level.umap"), search.mapFileDropdown.options[1].text);
+
+        addStingToLocationFromDropdownProject fromProject = panel.AddComponent<addStingToLocationFromDropdownProject>();
+        fromProject.theField = where.projectLocation;
+        fromProject.theDropdown = search.projectFileDropdown;
+        fromProject.projectLocation = where.gameObject;
+        search.projectFileDropdown.value = 1;
+        fromProject.OnThisDropdownChanged();
+        Assert.Equal(project, where.projectLocation.GetComponent<TMP_InputField>().text);
+        addStingToLocationFromDropdownMap fromMap = panel.AddComponent<addStingToLocationFromDropdownMap>();
+        fromMap.theField = where.mapLocation;
+        fromMap.theDropdown = search.mapFileDropdown;
+        fromMap.mapLocation = where.gameObject;
+        search.mapFileDropdown.value = 1;
+        fromMap.OnThisDropdownChanged();
+        Assert.Equal(map, where.mapLocation.GetComponent<TMP_InputField>().text);
+
+        where.mapLocation.GetComponent<TMP_InputField>().text = "Select Location Manually";
+        Console.SetIn(new StringReader(map + "x\n"));
+        fromMap.OnThisDropdownChanged();
+        host.RunFrames(2);
+        Assert.Equal(map + "x", where.mapLocation.GetComponent<TMP_InputField>().text);
+    }
+
+    [Fact]
+    public void J14_LocationPanelsValidateWhatWasTyped()
+    {
+        UnityHost host = Scene.NewHost();
+        WhereToGoBackToProjectScanner where = null;
+        ProjectLocation location = null;
+        UEFNLocation uefn = null;
+        host.Build(() =>
+        {
+            Scene.Manager();
+            where = Scene.ProjectScanner();
+            location = Scene.Add<ProjectLocation>(Scene.Object("Locations", where.transform), where.gameObject);
+            uefn = Scene.Add<UEFNLocation>(Scene.Object("UEFN", where.transform), where.gameObject);
+        });
+        host.RunFrames(2);
+        (string unreal, string project, string map) = UnrealAndProject();
+
+        location.ProjectLocationField.text = project;
+        host.RunFrames(2);
+        Assert.Equal("Unreal and Map Locations are not valid.", location.theErrorWords.GetComponent<TMP_Text>().text);
+        Assert.True(location.theErrorWords.activeSelf);
+        location.UnrealLocationField.text = unreal;
+        location.MapLocationField.text = map;
+        host.RunFrames(2);
+        Assert.False(location.theErrorWords.activeSelf);
+        Assert.True(location.NewDownloadButton.activeSelf);
+        Assert.False(location.DownloadButton.activeSelf);
+
+        uefn.UEFNLocationField.text = Application.persistentDataPath;
+        host.RunFrames(2);
+        Assert.Equal("Can Not Find Assets.digest.verse file", uefn.theErrorWords.GetComponent<TMP_Text>().text);
+        Directory.CreateDirectory(Path.Combine(Application.persistentDataPath, "Verse", "Plugins"));
+        File.WriteAllText(Path.Combine(Application.persistentDataPath, "Verse", "Plugins", "Assets.digest.verse"), "");
+        host.RunFrames(2);
+        Assert.True(uefn.NewDownloadButton.activeSelf);
+        Assert.False(uefn.theErrorWords.activeSelf);
     }
 
     public static System.Collections.IEnumerator Then(System.Collections.IEnumerator routine, Action done)

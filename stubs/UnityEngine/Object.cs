@@ -206,12 +206,30 @@ namespace UnityEngine
         {
             Component c = (Component)Activator.CreateInstance(type, true);
             c.gameObjectRef = this;
+            InitializeSerializedCollections(c);
             components.Add(c);
             if (c is MonoBehaviour b && activeInHierarchy && !UnityHost.Current.Building)
             {
                 b.Activate();
             }
             return c;
+        }
+
+        // As Unity's serializer does, serialized lists and arrays are never null.
+        private static void InitializeSerializedCollections(Component c)
+        {
+            for (Type t = c.GetType(); t != null && t.Assembly != typeof(Object).Assembly; t = t.BaseType)
+            {
+                foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+                {
+                    bool serialized = f.IsPublic || f.IsDefined(typeof(SerializeField));
+                    bool list = f.FieldType.IsGenericType && f.FieldType.GetGenericTypeDefinition() == typeof(List<>);
+                    if (serialized && f.GetValue(c) == null && (list || f.FieldType.IsArray))
+                    {
+                        f.SetValue(c, list ? Activator.CreateInstance(f.FieldType) : Array.CreateInstance(f.FieldType.GetElementType(), 0));
+                    }
+                }
+            }
         }
 
         public T GetComponent<T>()
