@@ -59,7 +59,7 @@ public class CameraProfiler : MonoBehaviour
 
         string ProgramDataPath = theManager.GetComponent<ApiSystem>().systemProjectLocation;
         unrealLocation = theManager.GetComponent<ApiSystem>().unrealLocation;
-        projectLocation = theManager.GetComponent<ApiSystem>().projectLocation;
+        projectLocation = theManager.GetComponent<ApiSystem>().systemProjectLocation;
         string thePythonScriptOrigin = Path.Combine(ProgramDataPath, "PythonScripts", "Stage", "Camera_Profiler.py");
         mapLocation = Path.Combine(projectLocation, "Content", "Test", "FTEST_Screen_UE5.umap");
 

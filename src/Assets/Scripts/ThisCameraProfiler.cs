@@ -47,7 +47,7 @@ public class ThisCameraProfiler
         string batchFilePath = Path.Combine(projectFilePath, "CameraProfiler.bat");
 
         // Get the uproject file path from project location variable
-        string unrealLocation = UnrealLocation;
+        string unrealLocation = UnrealLocation + "/Engine/Binaries/Win64/UnrealEditor.exe";
         string projectLocation = Path.Combine(ProjectLocation, "Profiler_UE5.uproject");
         string mapLocation = MapLocation;
         string PythonLoca = PythonScript;

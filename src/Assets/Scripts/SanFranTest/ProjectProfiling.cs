@@ -179,7 +179,7 @@ public class ProjectProfiling : MonoBehaviour
 
         ThisSceneProfilerStartUnreal.ThisSceneProfilerStartUnrealRun(unrealLocation, projectLocation, mapLocation, thePythonScript);
 
-        StartCoroutine(ProfileComplete());
+        if (!reprofile) StartCoroutine(ProfileComplete());
     }
 
     public void MakeTheFileUpdates(string thePythonScript, string unrealLocation, string projectLocation, string mapLocation, string pythonScript, string tempFileLocation, string cameraName)
@@ -291,6 +291,7 @@ public class ProjectProfiling : MonoBehaviour
                 if (++currentNumberOfLoops == numberOfLoops)
                 {
                     Debug.LogError("Maximum profiling attempts reached.");
+                    reprofile = false;
                     yield break;
                 }
             }
