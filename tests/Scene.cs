@@ -114,6 +114,13 @@ public static class Scene
         Add<PopulateAssetsToOptimize>(where.SelectAssets, canvas);
         DownloadAssets download = Add<DownloadAssets>(Object("Next", where.ProjectLocationPanel.transform), canvas);
         download.DownloadSystem = where.DownloadSystem;
+        GameObject dropdown = Object("Profiles", where.OutputScreen.transform);
+        dropdown.AddComponent<TMP_Dropdown>();
+        OptimizationOutputDoNext output = Add<OptimizationOutputDoNext>(Object("DoNext", where.OutputScreen.transform), canvas);
+        output.TheDropdown = dropdown;
+        output.profilesSystem = where.OutputScreen;
+        dropdown.GetComponent<TMP_Dropdown>().onValueChanged.AddListener(value => output.OnDropdownOptionChanged());
+        Add<CheckUserHasCards>(where.PaymentSettings, canvas);
         ApiCall apiCall = Add<ApiCall>(canvas, canvas);
         apiCall.Upload = where.UploadAddNewProject;
         return where;

@@ -41,9 +41,10 @@ public class UnrealTests
         return Path.Combine(profiler, "Profiler_UE5_2");
     }
 
-    private static (UnityHost, WhereToGoBackToProjectScanner, ApiSystem) Scanner(string unreal)
+    private static (UnityHost, WhereToGoBackToProjectScanner, ApiSystem) Scanner()
     {
         UnityHost host = Scene.NewHost();
+        (string unreal, string project, string map) = Unreal();
         WhereToGoBackToProjectScanner where = null;
         host.Build(() =>
         {
@@ -53,6 +54,8 @@ public class UnrealTests
         host.RunFrames(3);
         ApiSystem api = where.theManager.GetComponent<ApiSystem>();
         api.unrealLocation = unreal;
+        api.projectLocation = project;
+        api.mapLocation = map;
         return (host, where, api);
     }
 
@@ -64,7 +67,7 @@ public class UnrealTests
     [Fact]
     public void J17_SystemProfilingUnzipsRunsUnrealAndCompletes()
     {
-        (UnityHost host, WhereToGoBackToProjectScanner where, ApiSystem api) = Scanner(Unreal().unreal);
+        (UnityHost host, WhereToGoBackToProjectScanner where, ApiSystem api) = Scanner();
         string package = DownloadedPackage();
         ProjectProfiling profiling = where.SystemProfiling.GetComponent<ProjectProfiling>();
         where.DownloadSystem.SetActive(true);
@@ -82,7 +85,7 @@ public class UnrealTests
     [Fact]
     public void J17_AShortProfileIsReprofiledAtMostFiveTimes()
     {
-        (UnityHost host, WhereToGoBackToProjectScanner where, ApiSystem api) = Scanner(Unreal().unreal);
+        (UnityHost host, WhereToGoBackToProjectScanner where, ApiSystem api) = Scanner();
         string package = DownloadedPackage(Path.Combine("PythonScripts", "Combined", "Scene_Profiler.py"),
             "import os, sys\nsys.path.insert(0, os.path.join(os.path.dirname(os.path.abspath(__file__)), '..'))\nimport profile_csv\nprofile_csv.write(sys.argv[1], 'Short', frames=10)\n");
         ProjectProfiling profiling = where.SystemProfiling.GetComponent<ProjectProfiling>();
@@ -102,10 +105,8 @@ public class UnrealTests
     [Fact]
     public void J18_ClientSceneProfilingWritesEachCamerasProfile()
     {
-        (string unreal, string project, string map) = Unreal();
-        (UnityHost host, WhereToGoBackToProjectScanner where, ApiSystem api) = Scanner(unreal);
-        api.projectLocation = project;
-        api.mapLocation = map;
+        (UnityHost host, WhereToGoBackToProjectScanner where, ApiSystem api) = Scanner();
+        string project = api.projectLocation;
         api.systemProjectLocation = ScannerTests.Package;
         api.FindtheUserCSVLocation();
         api.FindtheUserJsonLocation();
@@ -131,10 +132,7 @@ public class UnrealTests
     [Fact]
     public void J18_NoProfileWrittenIsAnIssue()
     {
-        (string unreal, string project, string map) = Unreal();
-        (UnityHost host, WhereToGoBackToProjectScanner where, ApiSystem api) = Scanner(unreal);
-        api.projectLocation = project;
-        api.mapLocation = map;
+        (UnityHost host, WhereToGoBackToProjectScanner where, ApiSystem api) = Scanner();
         api.systemProjectLocation = Path.Combine(Application.persistentDataPath, "empty");
         api.FindtheUserCSVLocation();
         where.JumpToProfiler();
@@ -144,9 +142,10 @@ public class UnrealTests
         Assert.False(profiler.theNewButton.activeSelf);
     }
 
-    private static (UnityHost, WhereToGoBackTo, ApiSystem) StageScanner(string unreal, PlatformServer server = null)
+    private static (UnityHost, WhereToGoBackTo, ApiSystem) StageScanner(PlatformServer server = null)
     {
         UnityHost host = Scene.NewHost();
+        string unreal = Unreal().unreal;
         ApiSystem api = server == null ? null : Scene.LoggedIn(host, server);
         WhereToGoBackTo where = null;
         host.Build(() =>
@@ -170,7 +169,7 @@ public class UnrealTests
     [Fact]
     public void J24_J25_StageProfilingThenCameraProfiling()
     {
-        (UnityHost host, WhereToGoBackTo where, ApiSystem api) = StageScanner(Unreal().unreal);
+        (UnityHost host, WhereToGoBackTo where, ApiSystem api) = StageScanner();
         string package = DownloadedPackage();
         where.ProfilingScreen0401.SetActive(true);
         StageProfiling stage = where.ProfilingScreen0401.GetComponent<StageProfiling>();
@@ -194,7 +193,7 @@ public class UnrealTests
     public void J26_UploadScreenWaitsThenUploadsTheNewestProfile()
     {
         PlatformServer server = PlatformServer.StartLocal();
-        (UnityHost host, WhereToGoBackTo where, ApiSystem api) = StageScanner("", server);
+        (UnityHost host, WhereToGoBackTo where, ApiSystem api) = StageScanner(server);
         api.systemProjectLocation = Path.Combine(Application.persistentDataPath, "Profiler", "Profiler_UE5_2");
         string csvFolder = Path.Combine(api.systemProjectLocation, "Saved", "Profiling", "CSV");
         Directory.CreateDirectory(csvFolder);
@@ -220,8 +219,8 @@ public class UnrealTests
     [Fact]
     public void J27_UnrealCommandRunnersWriteTheirBatAndRunTheScript()
     {
-        (string unreal, string project, string map) = Unreal();
         Scene.NewHost();
+        (string unreal, string project, string map) = Unreal();
         string marker = Path.Combine(Application.persistentDataPath, "ran.txt");
         string script = Path.Combine(Application.persistentDataPath, "mark.py");
         File.WriteAllText(script, "import sys\nopen(sys.argv[0].replace('mark.py', 'ran.txt'), 'a').write(sys.argv[1] + '|' + sys.argv[2] + '\\n')\n");

@@ -470,7 +470,29 @@ public class OptimizationOutputDoNext : MonoBehaviour
 
     private void ProcessData(string clientFilePath, JObject jsonInfo)
     {
-        
+        // Each frame (data row) of the camera's CSV profile: its FrameTime, GameThreadTime and GPUTime
+        string[] lines = File.ReadAllLines(clientFilePath);
+        string[] header = lines[0].Split(',');
+        Dictionary<string, Dictionary<string, string>> frames = new Dictionary<string, Dictionary<string, string>>();
+        foreach (string line in lines.Skip(1))
+        {
+            string[] cells = line.Split(',');
+            if (line == lines[0] || cells[0].StartsWith("[") || cells.Length != header.Length)
+            {
+                break;
+            }
+            Dictionary<string, string> stats = new Dictionary<string, string>();
+            foreach (string column in new[] { "FrameTime", "GameThreadTime", "GPUTime" })
+            {
+                if (Array.IndexOf(header, column) >= 0)
+                {
+                    stats[column] = cells[Array.IndexOf(header, column)];
+                }
+            }
+            frames[frames.Count.ToString()] = stats;
+        }
+        string file = Path.GetFileName(jsonFile).Replace("CameraTest_Sequence_", "").Replace(".json", "");
+        File.WriteAllText(Application.persistentDataPath + "/" + file + "_CombinedProfileData.json", JsonConvert.SerializeObject(new List<Dictionary<string, Dictionary<string, string>>> { frames }));
     }
 
     private IEnumerator UploadData(int currentNumber)

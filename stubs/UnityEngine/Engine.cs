@@ -107,7 +107,7 @@ namespace UnityEngine
     {
         private static string FilePath
         {
-            get { return Path.Combine(Application.persistentDataPath, "PlayerPrefs.json"); }
+            get { return Path.Combine(Application.persistentDataPath, "PlayerPrefs.dat"); }
         }
 
         private static Dictionary<string, string> Load()
