@@ -1,0 +1,232 @@
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using Newtonsoft.Json;
+using TMPro;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using UnityEngine.UI;
+using Xunit;
+using static OptimizationOutputDoNext;
+
+public class OptimiseTests
+{
+    private static AssetInfo Asset(string name, int polygons, int side, double distance)
+    {
+        TextureInfo texture = new TextureInfo { textureName = "T_" + name, texturePath = "/Game/T_" + name, textureParam = "Albedo", textureSize = side + "_" + side };
+        return new AssetInfo
+        {
+            actorName = name,
+            staticMeshName = "SM_" + name,
+            distance = distance,
+            PolygonCount = polygons,
+            OptimizationType = new Dictionary<string, string> { { "mesh", "0" }, { "texture", "0" } },
+            materialWithTexture = new Dictionary<string, MaterialWithTexture> { { "M_" + name, new MaterialWithTexture { Textures = new Dictionary<string, TextureInfo> { { "T_" + name, texture } } } } }
+        };
+    }
+
+    private static void WriteFrameData(string camera, int polygonNumber, int textureNumber, params AssetInfo[] assets)
+    {
+        FrameAsset frame = new FrameAsset
+        {
+            FrameNumber = 5,
+            OptiNeeded = new OptiNeeded
+            {
+                Polygon = new OptimizationData { Number = polygonNumber, Assets = assets.ToList() },
+                Texture = new OptimizationData { Number = textureNumber, Assets = assets.ToList() }
+            }
+        };
+        File.WriteAllText(Path.Combine(Application.persistentDataPath, camera + "_frameData.json"), JsonConvert.SerializeObject(new[] { frame }));
+        System.Threading.Thread.Sleep(20);
+    }
+
+    // The scanner at the asset selection, with the row prefabs that the screens instantiate.
+    private static (UnityHost, WhereToGoBackToProjectScanner, ApiSystem) Selecting(PlatformServer server)
+    {
+        UnityHost host = Scene.NewHost();
+        host.RegisterScene("ProjectScanner", () => { });
+        host.Start("ProjectScanner");
+        ApiSystem api = Scene.LoggedIn(host, server);
+        WhereToGoBackToProjectScanner where = null;
+        host.Build(() =>
+        {
+            where = Scene.ProjectScanner();
+            where.SelectAssets.name = "Select Assets - Screen06-1";
+            GameObject prefabs = Scene.Object("Prefabs");
+            prefabs.SetActive(false);
+            GameObject row = Scene.Object("Row", prefabs.transform);
+            row.AddComponent<theAssetInfo>();
+            GameObject frame = Scene.Object("Frame 59", row.transform);
+            Scene.Text("ASSET NAME", frame.transform);
+            Scene.Text("2GB", frame.transform);
+            Checkbox checkbox = Scene.Add<Checkbox>(Scene.Object("Checkbox", row.transform), null);
+            checkbox.moduleAssetSelection = row;
+            where.SelectAssets.GetComponent<PopulateAssetsToOptimize>().container = row;
+            GameObject module = Scene.Object("ModuleAssetOptimized", prefabs.transform);
+            Scene.Add<UploadDownloadAssetSystem>(module, null);
+            where.UploadAddNewProject.GetComponent<Upload>().moduleAssetOptimized = module;
+        });
+        host.RunFrames(3);
+        api.projectLocation = Path.Combine(Application.persistentDataPath, "MyGame", "MyGame.uproject");
+        api.mapLocation = Path.Combine(Application.persistentDataPath, "MyGame", "Level.umap");
+        return (host, where, api);
+    }
+
+    private static string[] Rows(PopulateAssetsToOptimize populate)
+    {
+        return populate.parentAsset.transform.Cast<Transform>().Where(t => t.gameObject.activeSelf).Select(t => t.Find("Frame 59/ASSET NAME").GetComponent<TMP_Text>().text).OrderBy(n => n).ToArray();
+    }
+
+    private static void ChooseAssets(UnityHost host, WhereToGoBackToProjectScanner where)
+    {
+        WriteFrameData("CameraA", 20000, 0, Asset("Rock", 50000, 1024, 200), Asset("Tree", 20000, 512, 100));
+        WriteFrameData("CameraB", 0, 2048 * 2048, Asset("House", 80000, 2048, 300));
+        PopulateAssetsToOptimize populate = where.SelectAssets.GetComponent<PopulateAssetsToOptimize>();
+        where.ProjectProfilingOptiError.SetActive(true);
+        where.ShowUIElement(where.ProjectProfilingOptiError);
+        host.RunFrames(10);
+        Assert.Equal(new[] { "SM_Rock", "SM_Tree" }, Rows(populate));
+        populate.MoveForward();
+        host.RunFrames(10);
+        Assert.Equal(new[] { "SM_House" }, Rows(populate));
+        populate.MoveForward();
+        host.RunFrames(2);
+    }
+
+    [Fact]
+    public void J20_ChooseTheAssetsOfEachCamera()
+    {
+        PlatformServer server = PlatformServer.StartLocal();
+        (UnityHost host, WhereToGoBackToProjectScanner where, ApiSystem api) = Selecting(server);
+        WriteFrameData("CameraA", 20000, 0, Asset("Rock", 50000, 1024, 200), Asset("Tree", 20000, 512, 100));
+        WriteFrameData("CameraB", 0, 2048 * 2048, Asset("House", 80000, 2048, 300));
+        PopulateAssetsToOptimize populate = where.SelectAssets.GetComponent<PopulateAssetsToOptimize>();
+        where.ProjectProfilingOptiError.SetActive(true);
+        where.ShowUIElement(where.ProjectProfilingOptiError);
+        host.RunFrames(10);
+
+        Assert.Equal(new[] { "SM_Rock", "SM_Tree" }, Rows(populate));
+        Assert.Equal("decimate 30", populate.theAssets[0].OptimizationType["mesh"]);
+        Assert.Equal("1 of 2 being Optimized. Camera total 0", populate.uploadAndWhatCamera.GetComponent<TMP_Text>().text);
+        Assert.True(populate.acceptButton.activeSelf);
+
+        // The checkbox takes an asset out and puts it back.
+        GameObject tree = populate.parentAsset.transform.Find("Tree").gameObject;
+        Checkbox checkbox = tree.GetComponentInChildren<Checkbox>();
+        host.Click(checkbox.gameObject);
+        checkbox.Button1();
+        host.RunFrames(10);
+        Assert.Equal(new[] { "Rock" }, populate.theAssets.Select(a => a.actorName));
+        checkbox.Button1();
+        host.RunFrames(10);
+        Assert.Equal(new[] { "Rock", "Tree" }, populate.theAssets.Select(a => a.actorName).OrderBy(n => n));
+
+        populate.MoveForward();
+        host.RunFrames(10);
+        Assert.Equal(new[] { "SM_House" }, Rows(populate));
+        Assert.Equal("2048_2048", populate.theAssets[0].materialWithTexture["M_House"].Textures["T_House"].textureSize);
+        Assert.Equal("resize 1024", populate.theAssets[0].OptimizationType["texture"]);
+        populate.MoveBackward();
+        host.RunFrames(10);
+        Assert.Equal(new[] { "SM_Rock", "SM_Tree" }, Rows(populate));
+        populate.MoveForward();
+        host.RunFrames(10);
+        populate.MoveForward();
+        host.RunFrames(2);
+
+        string setup = Path.Combine(Application.persistentDataPath, "SETUP", "MyGame");
+        Assert.Equal(new[] { "CameraA.json", "CameraB.json" }, Directory.GetFiles(setup).Select(Path.GetFileName).OrderBy(f => f));
+        Assert.Equal(2, JsonConvert.DeserializeObject<List<AssetInfo>>(File.ReadAllText(Path.Combine(setup, "CameraA.json"))).Count);
+        Assert.True(where.Cost.activeSelf);
+    }
+
+    [Fact]
+    public void J20_NoFrameDataIsAProfilingSuccess()
+    {
+        PlatformServer server = PlatformServer.StartLocal();
+        (UnityHost host, WhereToGoBackToProjectScanner where, ApiSystem api) = Selecting(server);
+        where.ProjectProfilingOptiError.SetActive(true);
+        where.ShowUIElement(where.ProjectProfilingOptiError);
+        host.RunFrames(10);
+        Assert.True(where.ProjectProfilingSuccess.activeSelf);
+        Assert.False(where.ProjectProfilingOptiError.activeSelf);
+    }
+
+    [Fact]
+    public void J21_J22_J23_SendDownloadSaveAndReport()
+    {
+        PlatformServer server = PlatformServer.StartLocal();
+        (UnityHost host, WhereToGoBackToProjectScanner where, ApiSystem api) = Selecting(server);
+        ChooseAssets(host, where);
+
+        // J22: the choices are saved to a folder through the save dialog; a cancel copies nothing.
+        Upload upload = where.UploadAddNewProject.GetComponent<Upload>();
+        cooldown saving = Scene.Add<cooldown>(Scene.Object("Save", where.transform), null);
+        saving.thisButton = saving.Text;
+        upload.thecooldownButton = saving.gameObject;
+        string saveFolder = Path.Combine(Application.persistentDataPath, "saved");
+        Directory.CreateDirectory(saveFolder);
+        System.Console.SetIn(new StringReader("\n" + saveFolder + "\n"));
+        upload.MakeJsonFileData();
+        Assert.True(host.RunUntil(() => saving.Text.GetComponent<TMP_Text>().text == "Check Folder"));
+        Assert.Empty(Directory.GetFiles(saveFolder));
+        upload.MakeJsonFileData();
+        Assert.Equal("Processing", saving.Text.GetComponent<TMP_Text>().text);
+        Assert.True(host.RunUntil(() => saving.Text.GetComponent<TMP_Text>().text == "Check Folder"));
+        Assert.Equal(new[] { "MyGame_CameraA.json", "MyGame_CameraB.json" }, Directory.GetFiles(saveFolder).Select(Path.GetFileName).OrderBy(f => f));
+
+        // J21: from Cost the project is sent, followed and downloaded.
+        where.ShowUIElement(where.Cost);
+        GameObject row = Assert.Single(upload.thisProcessSystemList);
+        UploadDownloadAssetSystem system = row.GetComponent<UploadDownloadAssetSystem>();
+        Assert.Equal("MyGame", system.projectName.GetComponent<TMP_Text>().text);
+        upload.UpdateTheUploadThing(row);
+        Assert.True(host.RunUntil(() => system.downloadActive.GetComponent<Button>().interactable, 60));
+        List<Dictionary<string, string>> kept = server.Processes(int.Parse(api.GetIds()[0]["assetID"]));
+        Assert.Equal(6, kept.Count);
+        Assert.Equal("True", kept[0]["mesh_setup"]);
+        Assert.Equal("24000", kept[2]["decimate_amount"]);
+        Assert.Equal(("albedo", "2048"), (kept[4]["Texture_Type"], kept[4]["Size"]));
+        Assert.Equal(".fbx", kept[5]["return_mesh_type"]);
+
+        host.Click(system.downloadActive);
+        Assert.True(host.RunUntil(() => !string.IsNullOrEmpty(api.reprofileDataLocation) && Directory.GetFiles(Path.Combine(Application.persistentDataPath, "DOWNLOADS", "MyGame"), "*_processes.json", SearchOption.AllDirectories).Length == 3));
+        Dictionary<string, UploadDownloadAssetSystem.ProjectData> data = JsonConvert.DeserializeObject<Dictionary<string, UploadDownloadAssetSystem.ProjectData>>(File.ReadAllText(Directory.GetFiles(api.reprofileDataLocation).Single()));
+        Assert.Equal(new[] { "House", "Rock", "Tree" }, data.Keys.OrderBy(k => k));
+        Assert.True(File.Exists(Path.Combine(data["Rock"].downloadLocation, data["Rock"].assetID + "_processes.json")));
+
+        // J23: the success report carries the merged ProjectData.
+        UpdateAndSendEmail report = Scene.Add<UpdateAndSendEmail>(Scene.Object("Report", where.transform), where.gameObject);
+        report.SendTheEmail();
+        Assert.True(host.RunUntil(() => report.wordHeader.GetComponent<TMP_Text>().text == "Success"));
+        Assert.Equal("Project success reported.", report.wordSubtext.GetComponent<TMP_Text>().text);
+        Assert.False(report.reportButton.activeSelf);
+        Assert.Contains("\"MyGame.json\"", Assert.Single(server.SuccessReports));
+        Assert.True(host.RunUntil(() => !where));
+        Assert.Equal("ProjectScanner", SceneManager.GetActiveScene().name);
+    }
+
+    [Fact]
+    public void J21_J23_KickBackAndReportsWithoutData()
+    {
+        PlatformServer server = PlatformServer.StartLocal();
+        (UnityHost host, WhereToGoBackToProjectScanner where, ApiSystem api) = Selecting(server);
+        Directory.CreateDirectory(Path.Combine(Application.persistentDataPath, "projects", "MyGame"));
+        AddNewProject kick = Scene.Add<AddNewProject>(Scene.Object("Kick", where.transform), null);
+        kick.KickMeBack();
+        Assert.True(kick.ProjectLocation.activeSelf);
+        Assert.False(Directory.Exists(Path.Combine(Application.persistentDataPath, "projects")));
+
+        UpdateAndSendEmail report = Scene.Add<UpdateAndSendEmail>(Scene.Object("Report", where.transform), where.gameObject);
+        string token = api.oneTimeLogin;
+        api.oneTimeLogin = "expired";
+        report.SendTheEmail();
+        Assert.True(host.RunUntil(() => report.wordHeader.GetComponent<TMP_Text>().text == "Something Went Wrong"));
+        Assert.Contains("401", report.wordSubtext.GetComponent<TMP_Text>().text);
+
+        api.oneTimeLogin = token;
+        report.SendTheEmail();
+        Assert.True(host.RunUntil(() => server.SuccessReports.Count == 1));
+        Assert.Contains("Project Was Profiled and Required No Optimization", server.SuccessReports[0]);
+    }
+}
