@@ -930,10 +930,10 @@ public class SettingsButtons : MonoBehaviour
 
 
 
-            string newPassword2 = newPassword.GetComponent<TMP_Text>().text;
+            string newPassword2 = newPassword.text;
             string theEmail = theManager.GetComponent<ApiSystem>().email;
             string oneTimeLogin = theManager.GetComponent<ApiSystem>().oneTimeLogin;
-            theManager.GetComponent<ApiSystem>().PasswordResetClicked(theEmail, oneTimeLogin, newPassword2, textPassswordWarningMessage,textPassswordSuccessMessage);
+            theManager.GetComponent<ApiSystem>().PasswordResetClicked(theEmail, oneTimeLogin, newPassword2, textPassswordSuccessMessage, textPassswordWarningMessage);
             textPassswordSuccessMessage.gameObject.SetActive(true);
         }
     }

@@ -9,8 +9,8 @@ public class CheckBoxToggle : MonoBehaviour
     public TMP_InputField PasswordInputField; // The password input field
 
     // Keys for PlayerPrefs to store username and password
-    private const string USERNAME_KEY = "SavedUsername";
-    private const string PASSWORD_KEY = "SavedPassword";
+    private const string USERNAME_KEY = "username";
+    private const string PASSWORD_KEY = "password";
     private const string REMEMBER_ME_KEY = "RememberMe";
 
     public bool IsChecked

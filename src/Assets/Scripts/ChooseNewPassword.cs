@@ -151,10 +151,10 @@ public class ChooseNewPassword : MonoBehaviour
             resetPasswordButtonInActive.SetActive(true);
 
             // we captured email separately per spec
-            string email = apiSystem.email;
+            string email = emailInputField.text;
 
             // we auto-stored the code after sending the reset password request
-            string code = apiSystem.oneTimeLogin;
+            string code = newCodeInputField.text;
 
             // and our valid password
             string password = newPasswordInputField.text;

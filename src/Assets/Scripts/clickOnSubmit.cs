@@ -65,7 +65,7 @@ public class clickOnSubmit : MonoBehaviour
     {
         string NormalEmail = System.Net.WebUtility.UrlDecode(FixedEmail);
         theEmail.GetComponent<TMP_InputField>().text = (NormalEmail);
-        thePassword.GetComponent<TMP_InputField>().text = (FixedPassword);
+        thePassword.GetComponent<TMP_InputField>().text = System.Net.WebUtility.UrlDecode(FixedPassword);
     }
 
     /// <summary>

@@ -571,7 +571,7 @@ public class ApiSystem : MonoBehaviour
         StartCoroutine(FinishForgotPasswordResetClickedCoRoutine(thisEmail, thisOneTimeCode, thisNewPassword, wordsGood, wordsBad, theUI, theForgotUI));
     }
 
-    public IEnumerator FinishForgotPasswordResetClickedCoRoutine(string thisEmail, string thisOneTimeCode, string thisNewPassword, GameObject wordsBad, GameObject wordsGood, GameObject theUI, GameObject theForgotUI)
+    public IEnumerator FinishForgotPasswordResetClickedCoRoutine(string thisEmail, string thisOneTimeCode, string thisNewPassword, GameObject wordsGood, GameObject wordsBad, GameObject theUI, GameObject theForgotUI)
     {
 
 
