@@ -68,6 +68,13 @@ public class RemoteExecutionBroadcastConnection : MonoBehaviour
             var localPort = int.Parse(address[1]);
             var localEP = new IPEndPoint(localAddr, localPort);
             broadcastSocket.Client.Bind(localEP);
+            broadcastSocket.Client.ReceiveTimeout = 100;
+            var groupAddr = IPAddress.Parse(address[0]);
+            if (groupAddr.GetAddressBytes()[0] >= 224 && groupAddr.GetAddressBytes()[0] <= 239)
+            {
+                broadcastSocket.JoinMulticastGroup(groupAddr, localAddr);
+                broadcastSocket.Ttl = (short)Config.multicastTTL;
+            }
         }
         else
         {
@@ -92,6 +99,9 @@ public class RemoteExecutionBroadcastConnection : MonoBehaviour
                 var data = broadcastSocket.Receive(ref remoteEP);
                 HandleData(data);
             }
+            catch (SocketException e) when (e.SocketErrorCode == SocketError.TimedOut)
+            {
+            }
             catch (Exception e)
             {
                 Debug.LogError(e.ToString());
@@ -106,8 +116,11 @@ public class RemoteExecutionBroadcastConnection : MonoBehaviour
 
     private void HandleData(byte[] data)
     {
-        var message = JsonUtility.FromJson<RemoteExecutionMessage>(Encoding.UTF8.GetString(data));
-        HandleMessage(message);
+        var message = new RemoteExecutionMessage(null, null);
+        if (message.FromJsonBytes(data) && message.PassesReceiveFilter(NodeId))
+        {
+            HandleMessage(message);
+        }
     }
 
     private void HandleMessage(RemoteExecutionMessage message)
@@ -137,7 +150,7 @@ public class RemoteExecutionBroadcastConnection : MonoBehaviour
         var address = IPAddress.Parse(endpoint[0]);
         var port = int.Parse(endpoint[1]);
 
-        var bytes = Encoding.UTF8.GetBytes(JsonUtility.ToJson(message));
+        var bytes = message.ToJsonBytes();
         var remoteEndPoint = new IPEndPoint(address, port);
         broadcastSocket.Send(bytes, bytes.Length, remoteEndPoint);
     }
@@ -215,7 +228,7 @@ public class RemoteExecutionCommandConnection : MonoBehaviour
 
     private void SendMessage(RemoteExecutionMessage message)
     {
-        var bytes = Encoding.UTF8.GetBytes(JsonUtility.ToJson(message));
+        var bytes = message.ToJsonBytes();
         commandChannelSocket.Send(bytes);
     }
 
@@ -226,8 +239,8 @@ public class RemoteExecutionCommandConnection : MonoBehaviour
 
         if (bytesRead > 0)
         {
-            var message = JsonUtility.FromJson<RemoteExecutionMessage>(Encoding.UTF8.GetString(dataBuffer, 0, bytesRead));
-            if (message.PassesReceiveFilter(NodeId) && message.Type == expectedType)
+            var message = new RemoteExecutionMessage(null, null);
+            if (message.FromJsonBytes(dataBuffer.Take(bytesRead).ToArray()) && message.PassesReceiveFilter(NodeId) && message.Type == expectedType)
             {
                 return message;
             }
@@ -260,6 +273,10 @@ public class RemoteExecutionCommandConnection : MonoBehaviour
             broadcastConnection.BroadcastOpenConnection(RemoteNodeId);
             try
             {
+                if (!commandListenSocket.Poll(5000000, SelectMode.SelectRead))
+                {
+                    continue;
+                }
                 commandChannelSocket = commandListenSocket.Accept();
                 commandChannelSocket.Blocking = true;
                 return;

@@ -3,7 +3,9 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using Newtonsoft.Json;
+using Newtonsoft.Json.Linq;
 
 namespace UnityEngine
 {
@@ -185,7 +187,45 @@ namespace UnityEngine
     {
         public static T FromJson<T>(string json)
         {
-            return JsonConvert.DeserializeObject<T>(json);
+            return JsonConvert.DeserializeObject<T>(json, new PlainObjectConverter());
+        }
+
+        // Values typed object come back as Dictionary<string, object>, List<object>, long, double, string or bool.
+        private class PlainObjectConverter : JsonConverter
+        {
+            public override bool CanConvert(Type objectType)
+            {
+                return objectType == typeof(object);
+            }
+
+            public override object ReadJson(JsonReader reader, Type objectType, object existingValue, JsonSerializer serializer)
+            {
+                return Plain(JToken.Load(reader));
+            }
+
+            private static object Plain(JToken token)
+            {
+                switch (token)
+                {
+                    case JObject o:
+                        return o.Properties().ToDictionary(p => p.Name, p => Plain(p.Value));
+                    case JArray a:
+                        return a.Select(Plain).ToList();
+                    case JValue v:
+                        return v.Value;
+                    default:
+                        return null;
+                }
+            }
+
+            public override bool CanWrite
+            {
+                get { return false; }
+            }
+
+            public override void WriteJson(JsonWriter writer, object value, JsonSerializer serializer)
+            {
+            }
         }
 
         public static string ToJson(object obj, bool prettyPrint = false)

@@ -33,8 +33,8 @@ public class RemoteExecution : MonoBehaviour
 {
     public RemoteExecutionConfig config;
 
-    private UdpClient broadcastConnection;
-    public TcpClient commandConnection;
+    private RemoteExecutionBroadcastConnection broadcastConnection;
+    public RemoteExecutionCommandConnection commandConnection;
     private string nodeId;
 
     public List<Dictionary<string, object>> RemoteNodes
@@ -45,7 +45,7 @@ public class RemoteExecution : MonoBehaviour
             {
                 return new List<Dictionary<string, object>>();
             }
-            return GetRemoteNodes();
+            return broadcastConnection.RemoteNodes;
         }
     }
 
@@ -64,14 +64,10 @@ public class RemoteExecution : MonoBehaviour
     /// </summary>
     public void StartSession()
     {
-        try
-        {
-            StartCoroutine(StartBroadcastConnection());
-        }
-        catch (Exception e)
-        {
-            Debug.LogError($"Error starting coroutine: {e.Message}");
-        }
+        broadcastConnection = gameObject.AddComponent<RemoteExecutionBroadcastConnection>();
+        broadcastConnection.Config = config;
+        broadcastConnection.NodeId = nodeId;
+        broadcastConnection.Open();
     }
 
     /// <summary>
@@ -83,6 +79,7 @@ public class RemoteExecution : MonoBehaviour
         if (broadcastConnection != null)
         {
             broadcastConnection.Close();
+            Destroy(broadcastConnection);
             broadcastConnection = null;
         }
     }
@@ -102,9 +99,11 @@ public class RemoteExecution : MonoBehaviour
     /// <param name="remoteNodeId"></param>
     public void OpenCommandConnection(string remoteNodeId)
     {
-        commandConnection = new TcpClient();
-        var (ip, port) = GetRemoteNodeAddress(remoteNodeId);
-        commandConnection.Connect(ip, port);
+        commandConnection = gameObject.AddComponent<RemoteExecutionCommandConnection>();
+        commandConnection.Config = config;
+        commandConnection.NodeId = nodeId;
+        commandConnection.RemoteNodeId = remoteNodeId;
+        commandConnection.Open(broadcastConnection);
     }
 
     /// <summary>
@@ -114,7 +113,8 @@ public class RemoteExecution : MonoBehaviour
     {
         if (commandConnection != null)
         {
-            commandConnection.Close();
+            commandConnection.Close(broadcastConnection);
+            Destroy(commandConnection);
             commandConnection = null;
         }
     }
@@ -134,29 +134,12 @@ public class RemoteExecution : MonoBehaviour
     bool raiseOnFailure = false
     )
     {
-        int bytesRead = 0;  // Declare it at a higher scope
-
         if (commandConnection == null)
         {
             yield break;
         }
 
-        var stream = commandConnection.GetStream();
-        var writeTask = stream.WriteAsync(Encoding.UTF8.GetBytes(command), 0, Encoding.UTF8.GetBytes(command).Length);
-
-        // Wait for write to complete
-        yield return writeTask;
-
-        // Read data
-        var buffer = new byte[1024]; // Adjust buffer size as needed
-        var readTask = stream.ReadAsync(buffer, 0, buffer.Length).ContinueWith(task => bytesRead = task.Result);
-
-        // Wait for read to complete
-        yield return readTask;
-
-        // Parse JSON response (You might need to replace 'UnityEngine.JsonUtility' with a third-party JSON parser
-        // for more complex data types)
-        var response = JsonUtility.FromJson<Dictionary<string, object>>(Encoding.UTF8.GetString(buffer, 0, bytesRead));
+        var response = commandConnection.RunCommand(command, unattended, execMode);
 
         if (raiseOnFailure && !(bool)response["success"])
         {
@@ -166,61 +149,5 @@ public class RemoteExecution : MonoBehaviour
         }
 
         yield return response; // Return the response to the caller
-    }
-
-    /// <summary>
-    /// Start the broadcast connection
-    /// </summary>
-    /// <returns></returns>
-    private IEnumerator StartBroadcastConnection()
-    {
-        Debug.Log("Entered the coroutine");
-        yield return null; // Return control to Unity and wait one frame
-
-        broadcastConnection = new UdpClient();
-        var (ip, port) = GetBroadcastAddress();
-        broadcastConnection.Connect(ip, port);
-        while (true)
-        {
-            byte[] pingMessage = Encoding.UTF8.GetBytes("ping");
-            yield return broadcastConnection.SendAsync(pingMessage, pingMessage.Length);
-            yield return new WaitForSeconds(1.0f); // Wait for 1 second between pings
-        }
-    }
-
-    /// <summary>
-    /// Get list of registered remote nodes and information about them
-    /// </summary>
-    private List<Dictionary<string, object>> GetRemoteNodes()
-    {
-        return new List<Dictionary<string, object>>();
-    }
-
-    /// <summary>
-    ///  Get the ip and port of the node we want to connect to
-    /// </summary>
-    /// <param name="remoteNodeId"></param>
-    private (string, int) GetRemoteNodeAddress(string remoteNodeId)
-    {
-        return (string.Empty, 0);
-    }
-
-    /// <summary>
-    /// Get the address we want to broadcast to
-    /// </summary>
-    private (string, int) GetBroadcastAddress()
-    {
-        // Get a tuple of the ip for the multicast group and broadcast port
-        string[] parts = DefaultConfig.MulticastGroupEndpoint.Split(':');
-        if (parts.Length == 2)
-        {
-            string ip = parts[0];
-            int port = int.Parse(parts[1]);
-            return (ip, port);
-        }
-        else
-        {
-            throw new FormatException("MulticastGroupEndpoint format is invalid. It should be IP:Port.");
-        }
     }
 }
