@@ -26,7 +26,7 @@ using (HttpClient probe = new HttpClient())
             probe.GetAsync(server).Wait();
             break;
         }
-        catch (Exception) when (tries < 100)
+        catch (Exception) when (tries < 600)
         {
             Thread.Sleep(200);
         }
