@@ -40,6 +40,13 @@ public class ApiSystemTests
         Assert.True(host.RunUntil(() => name != null));
         Assert.Equal("Demo Company", name);
 
+        string logged = null;
+        Application.LogCallback watch = (text, stack, type) => logged = type == LogType.Log && text.StartsWith("System.Collections.Generic.Dictionary") ? text : logged;
+        Application.logMessageReceived += watch;
+        api.StartCoroutine(api.ProcessProjectCoRoutine(api.userID, api.companyID, "101", "102", "103"));
+        Assert.True(host.RunUntil(() => logged != null));
+        Application.logMessageReceived -= watch;
+
         Directory.CreateDirectory(Path.Combine(Application.persistentDataPath, "Profiler", "Profiler_UE5_2"));
         api.FindTheAppDataProfilingDirProcess();
         Assert.EndsWith("Profiler_UE5_2/Saved/Profiling/CSV", api.theAppDataProfilerDirectory);
@@ -64,12 +71,14 @@ public class ApiSystemTests
         Directory.CreateDirectory(Path.GetDirectoryName(old));
         File.WriteAllText(old, "");
         string answer = null;
-        Application.logMessageReceived += (text, stack, type) => answer = text.StartsWith("\"1-") ? text : answer;
+        Application.LogCallback watch = (text, stack, type) => answer = text.StartsWith("\"1-") ? text : answer;
+        Application.logMessageReceived += watch;
 
         api.CallLogin("demo.user@mail.example", "password");
 
         Assert.False(File.Exists(old));
         Assert.True(host.RunUntil(() => answer != null));
+        Application.logMessageReceived -= watch;
     }
 
     private static System.Collections.IEnumerator Then(System.Collections.IEnumerator routine, System.Action done)

@@ -41,9 +41,15 @@ public class OptimiseTests
     }
 
     // The scanner at the asset selection, with the row prefabs that the screens instantiate.
-    private static (UnityHost, WhereToGoBackToProjectScanner, ApiSystem) Selecting(PlatformServer server)
+    private static (UnityHost, WhereToGoBackToProjectScanner, ApiSystem) Selecting(PlatformServer server, bool pendingProject = false)
     {
         UnityHost host = Scene.NewHost();
+        if (pendingProject)
+        {
+            Directory.CreateDirectory(Path.Combine(Application.persistentDataPath, "projects", "MyGame"));
+            File.WriteAllText(Path.Combine(Application.persistentDataPath, "projects", "MyGame", "CameraA.json"), "[]");
+            File.WriteAllText(Path.Combine(Application.persistentDataPath, "projects", "pending.json"), "[]");
+        }
         host.RegisterScene("ProjectScanner", () => { });
         host.Start("ProjectScanner");
         ApiSystem api = Scene.LoggedIn(host, server);
@@ -210,8 +216,18 @@ public class OptimiseTests
     public void J21_J23_KickBackAndReportsWithoutData()
     {
         PlatformServer server = PlatformServer.StartLocal();
-        (UnityHost host, WhereToGoBackToProjectScanner where, ApiSystem api) = Selecting(server);
-        Directory.CreateDirectory(Path.Combine(Application.persistentDataPath, "projects", "MyGame"));
+        (UnityHost host, WhereToGoBackToProjectScanner where, ApiSystem api) = Selecting(server, true);
+
+        // The scanner's start and ApiCall.SwitchToUpload resume the pending project.
+        Upload upload = where.UploadAddNewProject.GetComponent<Upload>();
+        Assert.True(where.UploadAddNewProject.activeSelf);
+        Assert.Equal(2, upload.thisProcessSystemList.Count);
+        UploadDownloadAssetSystem row = upload.thisProcessSystemList[1].GetComponent<UploadDownloadAssetSystem>();
+        Assert.Equal("MyGame", row.projectName.GetComponent<TMP_Text>().text);
+        Assert.True(host.RunUntil(() => row.downloadActive.GetComponent<Button>().interactable));
+        host.RunFrames(1);
+        Assert.Single(upload.thisProcessSystemList, r => r);
+
         AddNewProject kick = Scene.Add<AddNewProject>(Scene.Object("Kick", where.transform), null);
         kick.KickMeBack();
         Assert.True(kick.ProjectLocation.activeSelf);
