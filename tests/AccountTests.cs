@@ -7,18 +7,6 @@ using Xunit;
 
 public class AccountTests
 {
-    private static (UnityHost, GameObject) Login(PlatformServer server)
-    {
-        UnityHost host = Scene.NewHost();
-        host.RegisterScene("Start", () => Scene.Manager("project", server));
-        host.RegisterScene("Login", () => LoginCanvas.Build());
-        host.RegisterScene("ProjectScanner", () => { });
-        host.Start("Start");
-        host.RunUntil(() => SceneManager.GetActiveScene().name == "Login");
-        host.RunFrames(3);
-        return (host, GameObject.Find("LoginCanvas"));
-    }
-
     private static TMP_InputField Field(GameObject canvas, string path)
     {
         return canvas.transform.Find(path).GetComponent<TMP_InputField>();
@@ -28,7 +16,7 @@ public class AccountTests
     public void J3_RememberedLoginAndTab()
     {
         PlatformServer server = PlatformServer.StartLocal();
-        (UnityHost host, GameObject canvas) = Login(server);
+        (UnityHost host, GameObject canvas) = LoginTests.LoginScene(server, "project");
         ApiSystem api = GameObject.Find("Manager").GetComponent<ApiSystem>();
         api.LoginTesting("demo.user@mail.example", "password");
         Assert.True(host.RunUntil(() => api.oneTimeLogin != null));
@@ -173,7 +161,7 @@ public class AccountTests
     public void J6_ForgotPasswordResetsWithTheMailedCode()
     {
         PlatformServer server = PlatformServer.StartLocal();
-        (UnityHost host, GameObject canvas) = Login(server);
+        (UnityHost host, GameObject canvas) = LoginTests.LoginScene(server, "project");
         Setup setup = canvas.GetComponent<Setup>();
         ApiSystem api = GameObject.Find("Manager").GetComponent<ApiSystem>();
         setup.ForgotPassword.SetActive(true);
@@ -213,7 +201,7 @@ public class AccountTests
     public void J7_ChooseNewPasswordRulesAndReset()
     {
         PlatformServer server = PlatformServer.StartLocal();
-        (UnityHost host, GameObject canvas) = Login(server);
+        (UnityHost host, GameObject canvas) = LoginTests.LoginScene(server, "project");
         ApiSystem api = GameObject.Find("Manager").GetComponent<ApiSystem>();
         ChooseNewPassword choose = null;
         host.Build(() => choose = Scene.Add<ChooseNewPassword>(Scene.Object("Choose", canvas.transform), canvas));

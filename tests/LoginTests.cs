@@ -6,7 +6,7 @@ using Xunit;
 
 public class LoginTests
 {
-    private static (UnityHost, GameObject) LoginScene(PlatformServer server, string whatAreWeDoing)
+    public static (UnityHost, GameObject) LoginScene(PlatformServer server, string whatAreWeDoing)
     {
         UnityHost host = Scene.NewHost();
         host.RegisterScene("Start", () => Scene.Manager(whatAreWeDoing, server));

@@ -83,7 +83,8 @@ public class OptimiseTests
         return populate.parentAsset.transform.Cast<Transform>().Where(t => t.gameObject.activeSelf).Select(t => t.Find("Frame 59/ASSET NAME").GetComponent<TMP_Text>().text).OrderBy(n => n).ToArray();
     }
 
-    private static void ChooseAssets(UnityHost host, WhereToGoBackToProjectScanner where)
+    // Two cameras' frame data as the output screen writes it, and the selection screen opened on it.
+    private static PopulateAssetsToOptimize ShowSelection(UnityHost host, WhereToGoBackToProjectScanner where)
     {
         WriteFrameData("CameraA", 20000, 0, Asset("Rock", 50000, 1024, 200), Asset("Tree", 20000, 512, 100));
         WriteFrameData("CameraB", 0, 2048 * 2048, Asset("House", 80000, 2048, 300));
@@ -92,6 +93,12 @@ public class OptimiseTests
         where.ShowUIElement(where.ProjectProfilingOptiError);
         host.RunFrames(10);
         Assert.Equal(new[] { "SM_Rock", "SM_Tree" }, Rows(populate));
+        return populate;
+    }
+
+    private static void ChooseAssets(UnityHost host, WhereToGoBackToProjectScanner where)
+    {
+        PopulateAssetsToOptimize populate = ShowSelection(host, where);
         populate.MoveForward();
         host.RunFrames(10);
         Assert.Equal(new[] { "SM_House" }, Rows(populate));
@@ -104,14 +111,7 @@ public class OptimiseTests
     {
         PlatformServer server = PlatformServer.StartLocal();
         (UnityHost host, WhereToGoBackToProjectScanner where, ApiSystem api) = Selecting(server);
-        WriteFrameData("CameraA", 20000, 0, Asset("Rock", 50000, 1024, 200), Asset("Tree", 20000, 512, 100));
-        WriteFrameData("CameraB", 0, 2048 * 2048, Asset("House", 80000, 2048, 300));
-        PopulateAssetsToOptimize populate = where.SelectAssets.GetComponent<PopulateAssetsToOptimize>();
-        where.ProjectProfilingOptiError.SetActive(true);
-        where.ShowUIElement(where.ProjectProfilingOptiError);
-        host.RunFrames(10);
-
-        Assert.Equal(new[] { "SM_Rock", "SM_Tree" }, Rows(populate));
+        PopulateAssetsToOptimize populate = ShowSelection(host, where);
         Assert.Equal("decimate 30", populate.theAssets[0].OptimizationType["mesh"]);
         Assert.Equal("1 of 2 being Optimized. Camera total 0", populate.uploadAndWhatCamera.GetComponent<TMP_Text>().text);
         Assert.True(populate.acceptButton.activeSelf);
