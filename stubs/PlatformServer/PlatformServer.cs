@@ -166,6 +166,13 @@ public class PlatformServer
         }
     }
 
+    // The user that the request's token names, when it is the user of the route.
+    private PlatformUser Authorized(HttpRequest request, int userId, string tokenField = "one_time_token")
+    {
+        PlatformUser user = Authorized(request, tokenField);
+        return user != null && user.id == userId ? user : null;
+    }
+
     private PlatformUser UserByEmail(string email)
     {
         return users.FirstOrDefault(u => string.Equals(u.email, email?.Trim(), StringComparison.OrdinalIgnoreCase));
@@ -306,8 +313,8 @@ public class PlatformServer
         // Credits and billing: ApiSystem.GetUserCredits (CreditsUpdater), ChargeUser, UserCreditCardCheck, UserGetCreditCardInfo.
         v1.MapGet("/apps/users/{u:int}/credits", (int u, HttpRequest request) =>
         {
-            PlatformUser user = Authorized(request);
-            if (user == null || user.id != u)
+            PlatformUser user = Authorized(request, u);
+            if (user == null)
             {
                 return Detail(401, "Invalid token");
             }
@@ -318,8 +325,8 @@ public class PlatformServer
         });
         v1.MapPost("/users/{u:int}/process_user_workflow", (int u, HttpRequest request, string project_name, string process_name, int process_cost) =>
         {
-            PlatformUser user = Authorized(request);
-            if (user == null || user.id != u)
+            PlatformUser user = Authorized(request, u);
+            if (user == null)
             {
                 return Detail(401, "Invalid token");
             }
@@ -336,8 +343,8 @@ public class PlatformServer
         });
         v1.MapGet("/users/{u:int}/payments", (int u, HttpRequest request) =>
         {
-            PlatformUser user = Authorized(request, "token");
-            if (user == null || user.id != u)
+            PlatformUser user = Authorized(request, u, "token");
+            if (user == null)
             {
                 return Detail(401, "Invalid token");
             }
@@ -345,8 +352,8 @@ public class PlatformServer
         });
         api.MapGet("/users/{u:int}/company/{c:int}/subscription", (int u, int c, HttpRequest request) =>
         {
-            PlatformUser user = Authorized(request);
-            if (user == null || user.id != u)
+            PlatformUser user = Authorized(request, u);
+            if (user == null)
             {
                 return Detail(401, "Invalid token");
             }
@@ -360,18 +367,18 @@ public class PlatformServer
         // Company and user: ApiSystem.GetCompanyCoroutine, GetCompanyName, GetUserName.
         api.MapGet("/users/{u:int}/company", (int u, HttpRequest request) =>
         {
-            PlatformUser user = Authorized(request);
-            return user == null || user.id != u ? Detail(401, "Invalid token") : Results.Json(companies.Where(c => c.id == user.company_id));
+            PlatformUser user = Authorized(request, u);
+            return user == null ? Detail(401, "Invalid token") : Results.Json(companies.Where(c => c.id == user.company_id));
         });
         api.MapGet("/users/{u:int}/company/{c:int}", (int u, int c, HttpRequest request) =>
         {
-            PlatformUser user = Authorized(request);
-            return user == null || user.id != u ? Detail(401, "Invalid token") : Results.Json(companies.First(x => x.id == c));
+            PlatformUser user = Authorized(request, u);
+            return user == null ? Detail(401, "Invalid token") : Results.Json(companies.First(x => x.id == c));
         });
         v1.MapGet("/users/{u:int}", (int u, HttpRequest request) =>
         {
-            PlatformUser user = Authorized(request);
-            return user == null || user.id != u ? Detail(401, "Invalid token") : Results.Json(new { user.user_name });
+            PlatformUser user = Authorized(request, u);
+            return user == null ? Detail(401, "Invalid token") : Results.Json(new { user.user_name });
         });
 
         // The profiler package: ApiSystem.DownloadProfiler and DownloadAssets.
@@ -476,8 +483,8 @@ public class PlatformServer
         });
         profiler.MapGet("/users/{u:int}/location/{job}", (int u, string job, HttpRequest request) =>
         {
-            PlatformUser user = Authorized(request);
-            if (user == null || user.id != u)
+            PlatformUser user = Authorized(request, u);
+            if (user == null)
             {
                 return Detail(401, "Invalid token");
             }

@@ -238,26 +238,22 @@ namespace UnityEngine
         // Sets a field as the inspector sets a [SerializeField] or public field.
         public static void SetField(object target, string field, object value)
         {
-            for (Type t = target.GetType(); t != null; t = t.BaseType)
-            {
-                FieldInfo f = t.GetField(field, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly);
-                if (f != null)
-                {
-                    f.SetValue(target, value);
-                    return;
-                }
-            }
-            throw new MissingFieldException(target.GetType().Name, field);
+            Field(target, field).SetValue(target, value);
         }
 
         public static T GetField<T>(object target, string field)
+        {
+            return (T)Field(target, field).GetValue(target);
+        }
+
+        private static FieldInfo Field(object target, string field)
         {
             for (Type t = target.GetType(); t != null; t = t.BaseType)
             {
                 FieldInfo f = t.GetField(field, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly);
                 if (f != null)
                 {
-                    return (T)f.GetValue(target);
+                    return f;
                 }
             }
             throw new MissingFieldException(target.GetType().Name, field);

@@ -589,18 +589,6 @@ namespace UnityEngine
             return null;
         }
 
-        internal bool Has(string method)
-        {
-            for (Type t = GetType(); t != null && t != typeof(MonoBehaviour); t = t.BaseType)
-            {
-                if (t.GetMethod(method, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly, null, Type.EmptyTypes, null) != null)
-                {
-                    return true;
-                }
-            }
-            return false;
-        }
-
         public Coroutine StartCoroutine(IEnumerator routine)
         {
             return UnityHost.Current.StartCoroutine(this, routine);

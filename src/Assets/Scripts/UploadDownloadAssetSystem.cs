@@ -51,11 +51,14 @@ public class UploadDownloadAssetSystem : MonoBehaviour
         // Wait until every asset's processing returned
         foreach (Dictionary<string, string> assetIds in theIds)
         {
-            yield return StartCoroutine(apiSystem.CheckProjectProgressCoroutine(apiSystem.userID, int.Parse(assetIds["assetID"]), apiSystem.oneTimeLogin));
-            while (apiSystem.CheckProjectProgressCoroutineReturn != "true")
+            while (true)
             {
-                yield return new WaitForSeconds(5);
                 yield return StartCoroutine(apiSystem.CheckProjectProgressCoroutine(apiSystem.userID, int.Parse(assetIds["assetID"]), apiSystem.oneTimeLogin));
+                if (apiSystem.CheckProjectProgressCoroutineReturn == "true")
+                {
+                    break;
+                }
+                yield return new WaitForSeconds(5);
             }
         }
         downloadActive.SetActive(true);
