@@ -7,7 +7,7 @@ using TMPro;
 public class NeedHelpSubmitClick : MonoBehaviour
 {
     // Path to the text file (Notepad file) where the name and email will be stored
-    private string filePath = "C:\\Users\\sampleuser\\OneDrive\\Documents\\UserResponses.txt";
+    [SerializeField] private string filePath = "C:\\Users\\sampleuser\\OneDrive\\Documents\\UserResponses.txt";
 
     public GameObject NameInputPrefab;
     public GameObject EmailInputPrefab;

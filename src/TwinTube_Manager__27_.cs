@@ -951,7 +951,7 @@ public class SettingsButtons : MonoBehaviour
             string theEmail = theManager.GetComponent<ApiSystem>().email;
             string oneTimeLogin = theManager.GetComponent<ApiSystem>().oneTimeLogin;
             theManager.GetComponent<ApiSystem>().PasswordResetClicked(theEmail, oneTimeLogin, newPassword2, textPassswordSuccessMessage, textPassswordWarningMessage);
-            textPassswordSuccessMessage.gameObject.SetActive(true);
+            textPassswordSuccessMessage.gameObject.SetActive(false);
         }
     }
 

@@ -195,6 +195,9 @@ public class AccountTests
         setup.ForgotPassword.SetActive(true);
         setup.PasswordReset();
         Assert.True(host.RunUntil(() => setup.theWordsToFix.GetComponent<TMP_Text>().text == "Something Happened"));
+        forgot.ThePasswordReset();
+        Assert.True(host.RunUntil(() => forgot.theWordsBad.GetComponent<TMP_Text>().text == "Cannot connect to destination host"));
+        Assert.True(forgot.theWordsBad.activeSelf);
     }
 
     [Fact]

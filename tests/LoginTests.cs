@@ -39,15 +39,18 @@ public class LoginTests
         ApiSystem api = GameObject.Find("Manager").GetComponent<ApiSystem>();
         Assert.Equal("1", api.userID);
         Assert.False(string.IsNullOrEmpty(api.oneTimeLogin));
+        Assert.Equal("demo.user@mail.example", api.email);
+        Assert.Equal("password", api.password);
         Assert.Contains("demo.user%40mail.example", File.ReadAllText(Path.Combine(Application.persistentDataPath, "SaveData.txt")));
     }
 
     [Theory]
-    [InlineData("demo.user@mail.example", "wrong", "Incorrect email or password")]
-    [InlineData("nobody@mail.example", "password", "There is no user of that email address")]
-    public void J2_RefusedLoginShowsTheServersDetailAndForgetsTheUser(string email, string password, string detail)
+    [InlineData("demo.user@mail.example", "wrong", "Incorrect email or password", true)]
+    [InlineData("nobody@mail.example", "password", "There is no user of that email address", true)]
+    [InlineData("demo.user@mail.example", "password", "Unknown Error Occurred: Please Try Again Later.", false)]
+    public void J2_RefusedLoginShowsTheServersDetailAndForgetsTheUser(string email, string password, string detail, bool reachable)
     {
-        PlatformServer server = PlatformServer.StartLocal();
+        PlatformServer server = reachable ? PlatformServer.StartLocal() : null;
         (UnityHost host, GameObject canvas) = LoginScene(server, "project");
         string saved = Path.Combine(Application.persistentDataPath, "SaveData.txt");
         File.WriteAllText(saved, "{}");

@@ -289,10 +289,17 @@ public class ScreenTests
     public void J13_AccountSettings()
     {
         PlatformServer server = PlatformServer.StartLocal();
-        (UnityHost host, WhereToGoBackToProjectScanner where, ApiSystem api) = Account(server);
+        (UnityHost host, GameObject canvas) = LoginTests.LoginScene(server, "project");
+        canvas.transform.Find("UserLogin/Email").GetComponent<TMP_InputField>().text = "demo.user@mail.example";
+        canvas.transform.Find("UserLogin/Password").GetComponent<TMP_InputField>().text = "password";
+        host.Click(canvas.transform.Find("UserLogin/Submit").gameObject);
+        Assert.True(host.RunUntil(() => SceneManager.GetActiveScene().name == "ProjectScanner"));
+        ApiSystem api = GameObject.Find("Manager").GetComponent<ApiSystem>();
+        WhereToGoBackToProjectScanner where = null;
         SettingsButtons settings = null;
         host.Build(() =>
         {
+            where = Scene.ProjectScanner();
             settings = Scene.Add<SettingsButtons>(Scene.Object("Settings", where.transform), where.gameObject);
             UnityHost.SetField(settings, "accountSettings", where.AccountSettings);
             UnityHost.SetField(settings, "passwordReset", where.PasswordReset);
@@ -329,9 +336,20 @@ public class ScreenTests
         UnityHost.GetField<TMP_InputField>(settings, "newPassword").text = "changed-1";
         settings.OnClickResetPassword();
         GameObject success = UnityHost.GetField<GameObject>(settings, "textPassswordSuccessMessage");
-        Assert.True(host.RunUntil(() => success.GetComponent<TMP_Text>().text == "Password reset successful"));
+        GameObject failure = UnityHost.GetField<GameObject>(settings, "textPassswordWarningMessage");
+        Assert.True(host.RunUntil(() => success.activeSelf));
+        Assert.Equal("Password reset successful", success.GetComponent<TMP_Text>().text);
+        Assert.False(failure.activeSelf);
+        string token = api.oneTimeLogin;
         api.oneTimeLogin = null;
         api.LoginTesting("demo.user@mail.example", "changed-1");
         Assert.True(host.RunUntil(() => api.oneTimeLogin != null));
+
+        // A refused change shows the server's words, not the success.
+        api.oneTimeLogin = token + "-stale";
+        settings.OnClickResetPassword();
+        Assert.True(host.RunUntil(() => failure.activeSelf));
+        Assert.Equal("Server gives error: One Time Key is Incorrect", failure.GetComponent<TMP_Text>().text);
+        Assert.False(success.activeSelf);
     }
 }

@@ -238,7 +238,12 @@ namespace UnityEngine
         // Sets a field as the inspector sets a [SerializeField] or public field.
         public static void SetField(object target, string field, object value)
         {
-            Field(target, field).SetValue(target, value);
+            FieldInfo f = Field(target, field);
+            if (!f.IsPublic && !f.IsDefined(typeof(SerializeField)))
+            {
+                throw new FieldAccessException(field + " is not serialized: the inspector can't set it");
+            }
+            f.SetValue(target, value);
         }
 
         public static T GetField<T>(object target, string field)

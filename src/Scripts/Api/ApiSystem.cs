@@ -141,7 +141,7 @@ public class ApiSystem : MonoBehaviour
                     }
                     errorPopup.SetActive(true);
                     newButton.SetActive(true);
-                    string message = JsonUtility.FromJson<ErrorResponse>(www.downloadHandler.text).detail;
+                    string message = JsonUtility.FromJson<ErrorResponse>(www.downloadHandler.text)?.detail;
                     Debug.LogError($"Error: {message}");
                     errorPopup.GetComponent<TMP_Text>().text = "Unknown Error Occurred: Please Try Again Later.";
                     yield return new WaitForEndOfFrame();
@@ -184,6 +184,8 @@ public class ApiSystem : MonoBehaviour
                     string[] newUserData = www.downloadHandler.text.Trim('"').Split("-", 2);
                     userID = newUserData[0];
                     oneTimeLogin = newUserData[1];
+                    email = System.Net.WebUtility.UrlDecode(FixedEmail);
+                    password = System.Net.WebUtility.UrlDecode(FixedPassword);
                     if (theManager.GetComponent<LoadManager>().whatAreWeDoing == "project")
                     {
                         Debug.Log(www.downloadHandler.text);
@@ -615,8 +617,8 @@ public class ApiSystem : MonoBehaviour
                 else
                 {
                     Debug.Log("Error Popup");
-                    wordsGood.GetComponent<TMP_Text>().text = error;
-                    wordsGood.SetActive(true);
+                    wordsBad.GetComponent<TMP_Text>().text = error;
+                    wordsBad.SetActive(true);
                 }
             }
             else
@@ -832,6 +834,7 @@ public class ApiSystem : MonoBehaviour
             }
             Debug.Log("Error: " + www.error);
             newPasswordBad.GetComponent<TMP_Text>().text = error;
+            newPasswordBad.SetActive(true);
         }
         else
         {
@@ -841,21 +844,25 @@ public class ApiSystem : MonoBehaviour
             {
                 newPasswordBad.GetComponent<TMP_Text>().text = "Error: Password reset failed";
                 Debug.Log("Error: Password reset failed");
+                newPasswordBad.SetActive(true);
                 OnPasswordResetComplete?.Invoke(false); // Notify failure
             }
             else if (www.downloadHandler.text.Contains("There is no user of that email address"))
             {
                 newPasswordBad.GetComponent<TMP_Text>().text = "Server gives error: There is no user of that email address";
+                newPasswordBad.SetActive(true);
                 OnPasswordResetComplete?.Invoke(false); // Notify failure
             }
             else if (www.downloadHandler.text.Contains("One Time Key is Incorrect"))
             {
                 newPasswordBad.GetComponent<TMP_Text>().text = "Server gives error: One Time Key is Incorrect";
+                newPasswordBad.SetActive(true);
                 OnPasswordResetComplete?.Invoke(false); // Notify failure
             }
             else
             {
                 newPasswordGood.GetComponent<TMP_Text>().text = "Password reset successful";
+                newPasswordGood.SetActive(true);
                 OnPasswordResetComplete?.Invoke(true); // Notify success
             }
         }
