@@ -97,6 +97,10 @@ public class NavigationTests
         Assert.False(stage.ProfilingNotice.activeSelf);
         Assert.Same(stage.LocationScreen0201, stage.LastPannel);
         Assert.True(stage.LocationScreen0201.activeSelf);
+        stage.ClickingForwardBack(stage.InstallScreen);
+        stage.GoingBack();
+        Assert.True(stage.InstallScreen.activeSelf);
+        Assert.False(stage.LocationScreen0201.activeSelf);
 
         stage.Reboot();
         host.RunFrames(1);

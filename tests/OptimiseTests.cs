@@ -144,6 +144,7 @@ public class OptimiseTests
         Assert.Equal(new[] { "CameraA.json", "CameraB.json" }, Directory.GetFiles(setup).Select(Path.GetFileName).OrderBy(f => f));
         Assert.Equal(2, JsonConvert.DeserializeObject<List<AssetInfo>>(File.ReadAllText(Path.Combine(setup, "CameraA.json"))).Count);
         Assert.True(where.Cost.activeSelf);
+        Assert.False(where.SelectAssets.activeSelf);
     }
 
     [Fact]

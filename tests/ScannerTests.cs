@@ -2,6 +2,7 @@ using System;
 using System.IO;
 using TMPro;
 using UnityEngine;
+using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using Xunit;
 using System.Linq;
@@ -62,6 +63,20 @@ public class ScannerTests
         Assert.True(host.RunUntil(() => asked));
         Assert.True(api.installed);
         Assert.Equal("kept", File.ReadAllText(Path.Combine(profiler, "Profiler_UE5_2.zip")));
+
+        // A newer package replaces the unpacked older one.
+        File.Delete(Path.Combine(profiler, "Profiler_UE5_2.zip"));
+        Directory.CreateDirectory(Path.Combine(profiler, "Profiler_UE5_2"));
+        server.ProfilerPackage = Path.Combine(Application.persistentDataPath, "Profiler_UE5_3");
+        Directory.CreateDirectory(server.ProfilerPackage);
+        File.WriteAllText(Path.Combine(server.ProfilerPackage, "Profiler_UE5.uproject"), "{}");
+        where.ProjectLocationPanel.SetActive(true);
+        where.ShowUIElement(where.ProjectLocationPanel);
+        Assert.True(host.RunUntil(() => File.Exists(Path.Combine(profiler, "Profiler_UE5_3.zip")) && !Directory.Exists(Path.Combine(profiler, "Profiler_UE5_2"))));
+        asked = false;
+        api.StartCoroutine(Then(api.DownloadProfiler(unreal), () => asked = true));
+        Assert.True(host.RunUntil(() => asked));
+        Assert.True(api.installed);
     }
 
     [Fact]
@@ -70,17 +85,30 @@ public class ScannerTests
         UnityHost host = Scene.NewHost();
         WhereToGoBackToProjectScanner where = null;
         FolderSearch search = null;
-        host.Build(() =>
+        host.RegisterScene("Start", () => Scene.Manager());
+        host.RegisterScene("Login", () => { });
+        host.RegisterScene("ProjectScanner", () =>
         {
-            Scene.Manager();
             where = Scene.ProjectScanner();
             search = Scene.Add<FolderSearch>(where.gameObject, where.gameObject);
+            where.gameObject.AddComponent<killProject>();
         });
         (string unreal, string project, string map) = UnrealAndProject();
+        host.Start("Start");
+        host.RunFrames(2);
+        SceneManager.LoadScene("ProjectScanner");
+        host.RunFrames(2);
         Assert.True(host.RunUntil(() => search.theUnrealDropdown.options.Count > 0, 120));
         Assert.Equal("Unreal Location", search.theUnrealDropdown.options[0].text);
         Assert.Contains(search.theUnrealDropdown.options, o => o.text == unreal);
         Assert.Equal("Select Location Manually", search.theUnrealDropdown.options.Last().text);
+
+        // A reload lists each entry once.
+        int count = search.theUnrealDropdown.options.Count;
+        where.GetComponent<killProject>().KillProject();
+        host.RunFrames(2);
+        Assert.True(host.RunUntil(() => search.theUnrealDropdown.options.Count > 0, 120));
+        Assert.Equal(count, search.theUnrealDropdown.options.Count);
 
         GameObject panel = where.ProjectLocationPanel;
         panel.SetActive(true);
@@ -116,7 +144,13 @@ public class ScannerTests
         fromMap.OnThisDropdownChanged();
         Assert.Equal(map, where.mapLocation.GetComponent<TMP_InputField>().text);
 
-        where.mapLocation.GetComponent<TMP_InputField>().text = "Select Location Manually";
+        // The last option opens the file dialog.
+        search.projectFileDropdown.value = 2;
+        Console.SetIn(new StringReader(project + "x\n"));
+        fromProject.OnThisDropdownChanged();
+        host.RunFrames(2);
+        Assert.Equal(project + "x", where.projectLocation.GetComponent<TMP_InputField>().text);
+        search.mapFileDropdown.value = 2;
         Console.SetIn(new StringReader(map + "x\n"));
         fromMap.OnThisDropdownChanged();
         host.RunFrames(2);

@@ -1,21 +1,40 @@
-// Test helpers: a fresh Unity host per test with its own persistentDataPath, and the objects that a
-// scene file would hold.
+// Test helpers: a fresh Unity host per test with its own persistentDataPath, removed when the test
+// ends, and the objects that a scene file would hold.
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Reflection;
 using TMPro;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
+using Xunit.Sdk;
 
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
+[assembly: RemoveTestFolders]
+
+[AttributeUsage(AttributeTargets.Assembly)]
+public class RemoveTestFolders : BeforeAfterTestAttribute
+{
+    public override void After(MethodInfo methodUnderTest)
+    {
+        foreach (string folder in Scene.Folders)
+        {
+            Directory.Delete(folder, true);
+        }
+        Scene.Folders.Clear();
+    }
+}
 
 public static class Scene
 {
+    public static readonly List<string> Folders = new List<string>();
+
     public static UnityHost NewHost()
     {
-        string data = Path.Combine(Path.GetTempPath(), "unity-client-tests", Guid.NewGuid().ToString("N"));
+        string data = Path.Combine(Path.GetTempPath(), "unity-client-test-" + Guid.NewGuid().ToString("N"));
         Directory.CreateDirectory(data);
+        Folders.Add(data);
         return new UnityHost(data);
     }
 

@@ -202,7 +202,7 @@ public class UnrealTests
         File.WriteAllText(Path.Combine(csvFolder, "new.csv"), "EVENTS,FrameTime\n,2\n");
         UploadScreen upload = where.UploadScreen0501.GetComponent<UploadScreen>();
         upload.location.GetComponent<TMP_InputField>().text = "location";
-        upload.stageName.GetComponent<TMP_InputField>().text = "Stage 1";
+        upload.stageName.GetComponent<TMP_InputField>().text = "R&D Lab";
         where.UploadScreen0501.SetActive(true);
         host.RunFrames(10);
         Assert.False(upload.theNewButton.activeSelf);
@@ -212,7 +212,7 @@ public class UnrealTests
         upload.PressNextForUpload();
 
         Assert.True(host.RunUntil(() => server.Profiles.Count == 1));
-        Assert.Equal(("Studio A", "Stage 1"), (server.Profiles[0].location, server.Profiles[0].stage_name));
+        Assert.Equal(("Studio A", "R&D Lab"), (server.Profiles[0].location, server.Profiles[0].stage_name));
         Assert.Contains(",2", server.Profiles[0].csv);
     }
 

@@ -245,6 +245,11 @@ namespace UnityEngine
         {
             return (float)Math.Round(f);
         }
+
+        public static int Max(int a, int b)
+        {
+            return Math.Max(a, b);
+        }
     }
 
     public struct Color

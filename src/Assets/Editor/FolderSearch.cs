@@ -52,6 +52,7 @@ public class FolderSearch : MonoBehaviour
         }
 
         theUnrealDropdown.ClearOptions();
+        unrealLocations = new List<string>(unrealLocations);
         unrealLocations.Insert(0, "Unreal Location");
         unrealLocations.Add("Select Location Manually");
 

@@ -17,7 +17,7 @@ public class addStingToLocationFromDropdownProject : MonoBehaviour
         // This is to catch when the user is not playing in scenerio and just directly
         // Puts the location in
         TMP_InputField theUnrealInput = theField.GetComponent<TMP_InputField>();
-        if (theUnrealInput.text == "Select Location Manually")
+        if (theDropdown.options[theDropdown.value].text == "Select Location Manually")
         {
             gameObject.GetComponent<OpenUnrealLocation>().theClick(theField);
         }

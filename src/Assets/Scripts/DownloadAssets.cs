@@ -61,6 +61,18 @@ public class DownloadAssets : MonoBehaviour
                 apiCall.header.GetComponent<TMP_Text>().text = "Download Failed";
                 yield break;
             }
+            // The older package goes, so that the new one is the one read and unpacked.
+            foreach (string older in Directory.GetDirectories(profilerDirectory))
+            {
+                Directory.Delete(older, true);
+            }
+            foreach (string older in Directory.GetFiles(profilerDirectory, "*.zip"))
+            {
+                if (Path.GetFileName(older) != packageName)
+                {
+                    File.Delete(older);
+                }
+            }
             File.WriteAllText(Path.Join(profilerDirectory, "FULL_DOWNLOAD.txt"), packageName);
         }
 

@@ -129,7 +129,7 @@ public class WhereToGoBackTo : MonoBehaviour
             {
                 everyScreenInOrder[i].SetActive(true);
                 everyScreenInOrder[i + 1].SetActive(false);
-                LastPannel = everyScreenInOrder[i - 1];
+                LastPannel = everyScreenInOrder[Mathf.Max(i - 1, 0)];
             }
         }
 

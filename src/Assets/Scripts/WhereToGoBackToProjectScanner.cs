@@ -423,7 +423,7 @@ public class WhereToGoBackToProjectScanner : MonoBehaviour
         else if (currentUIPanel.name == SelectAssets.name)
         {
             Cost.SetActive(true);
-            currentUIElement.SetActive(false);
+            currentUIPanel.SetActive(false);
         }
 
         else if (currentUIPanel.name == Cost.name)

@@ -1048,7 +1048,7 @@ public class ApiSystem : MonoBehaviour
     {
         int userIDInt = int.Parse(userID);
 
-        string baseUrl = $"{apiURL}/apps/unreal-engine-profiler/upload?user_id={userIDInt}&one_time_token={oneTimeToken}&version={unrealVersion}&location={location}&stageName={stageName}";
+        string baseUrl = $"{apiURL}/apps/unreal-engine-profiler/upload?user_id={userIDInt}&one_time_token={oneTimeToken}&version={unrealVersion}&location={UnityWebRequest.EscapeURL(location)}&stageName={UnityWebRequest.EscapeURL(stageName)}";
 
         using HttpClient client = new HttpClient();
         HttpRequestMessage request = new HttpRequestMessage(HttpMethod.Post, baseUrl);
