@@ -83,11 +83,17 @@ public class OptimiseTests
         return populate.parentAsset.transform.Cast<Transform>().Where(t => t.gameObject.activeSelf).Select(t => t.Find("Frame 59/ASSET NAME").GetComponent<TMP_Text>().text).OrderBy(n => n).ToArray();
     }
 
-    // Two cameras' frame data as the output screen writes it, and the selection screen opened on it.
+    // Two cameras' frame data as the output screen writes it, and the selection screen opened on it. The
+    // camera that the folder lists first is written last, so that folder order and creation order differ.
     private static PopulateAssetsToOptimize ShowSelection(UnityHost host, WhereToGoBackToProjectScanner where)
     {
-        WriteFrameData("CameraA", 20000, 0, Asset("Rock", 50000, 1024, 200), Asset("Tree", 20000, 512, 100));
-        WriteFrameData("CameraB", 0, 2048 * 2048, Asset("House", 80000, 2048, 300));
+        WriteFrameData("CameraA", 0, 0);
+        WriteFrameData("CameraB", 0, 0);
+        string[] listed = Directory.GetFiles(Application.persistentDataPath, "*_frameData.json").Select(f => Path.GetFileName(f).Replace("_frameData.json", "")).ToArray();
+        File.Delete(Path.Combine(Application.persistentDataPath, listed[0] + "_frameData.json"));
+        File.Delete(Path.Combine(Application.persistentDataPath, listed[1] + "_frameData.json"));
+        WriteFrameData(listed[1], 20000, 0, Asset("Rock", 50000, 1024, 200), Asset("Tree", 20000, 512, 100));
+        WriteFrameData(listed[0], 0, 2048 * 2048, Asset("House", 80000, 2048, 300));
         PopulateAssetsToOptimize populate = where.SelectAssets.GetComponent<PopulateAssetsToOptimize>();
         where.ProjectProfilingOptiError.SetActive(true);
         where.ShowUIElement(where.ProjectProfilingOptiError);
@@ -140,9 +146,14 @@ public class OptimiseTests
         populate.MoveForward();
         host.RunFrames(2);
 
+        // Each camera's choice is saved under its own name.
         string setup = Path.Combine(Application.persistentDataPath, "SETUP", "MyGame");
         Assert.Equal(new[] { "CameraA.json", "CameraB.json" }, Directory.GetFiles(setup).Select(Path.GetFileName).OrderBy(f => f));
-        Assert.Equal(2, JsonConvert.DeserializeObject<List<AssetInfo>>(File.ReadAllText(Path.Combine(setup, "CameraA.json"))).Count);
+        foreach (string camera in new[] { "CameraA", "CameraB" })
+        {
+            string frameData = File.ReadAllText(Path.Combine(Application.persistentDataPath, camera + "_frameData.json"));
+            Assert.All(JsonConvert.DeserializeObject<List<AssetInfo>>(File.ReadAllText(Path.Combine(setup, camera + ".json"))), a => Assert.Contains("\"" + a.actorName + "\"", frameData));
+        }
         Assert.True(where.Cost.activeSelf);
         Assert.False(where.SelectAssets.activeSelf);
     }
@@ -189,15 +200,18 @@ public class OptimiseTests
         Assert.Equal("MyGame", system.projectName.GetComponent<TMP_Text>().text);
         upload.UpdateTheUploadThing(row);
         Assert.True(host.RunUntil(() => system.downloadActive.GetComponent<Button>().interactable, 60));
-        List<Dictionary<string, string>> kept = server.Processes(int.Parse(api.GetIds()[0]["assetID"]));
-        Assert.Equal(6, kept.Count);
-        Assert.Equal("True", kept[0]["mesh_setup"]);
-        Assert.Equal("24000", kept[2]["decimate_amount"]);
-        Assert.Equal(("albedo", "2048"), (kept[4]["Texture_Type"], kept[4]["Size"]));
-        Assert.Equal(".fbx", kept[5]["return_mesh_type"]);
 
         host.Click(system.downloadActive);
         Assert.True(host.RunUntil(() => !string.IsNullOrEmpty(api.reprofileDataLocation) && Directory.GetFiles(Path.Combine(Application.persistentDataPath, "DOWNLOADS", "MyGame"), "*_processes.json", SearchOption.AllDirectories).Length == 3));
+
+        // Each asset got the orders chosen for it: Rock and Tree a decimation, House a texture resize.
+        List<Dictionary<string, string>>[] kept = Directory.GetFiles(Path.Combine(Application.persistentDataPath, "DOWNLOADS", "MyGame"), "*_processes.json", SearchOption.AllDirectories).Select(f => JsonConvert.DeserializeObject<List<Dictionary<string, string>>>(File.ReadAllText(f))).OrderBy(p => p.Count).ToArray();
+        Assert.Equal(new[] { 4, 4, 5 }, kept.Select(p => p.Count));
+        Assert.Equal(new[] { "15001", "6000" }, kept.Take(2).Select(p => p[2]["decimate_amount"]).OrderBy(d => d));
+        Assert.Equal("True", kept[2][0]["mesh_setup"]);
+        Assert.DoesNotContain(kept[2], p => p.ContainsKey("decimate_amount"));
+        Assert.Equal(("albedo", "2048"), (kept[2][3]["Texture_Type"], kept[2][3]["Size"]));
+        Assert.Equal(".fbx", kept[2][4]["return_mesh_type"]);
         Dictionary<string, UploadDownloadAssetSystem.ProjectData> data = JsonConvert.DeserializeObject<Dictionary<string, UploadDownloadAssetSystem.ProjectData>>(File.ReadAllText(Directory.GetFiles(api.reprofileDataLocation).Single()));
         Assert.Equal(new[] { "House", "Rock", "Tree" }, data.Keys.OrderBy(k => k));
         Assert.True(File.Exists(Path.Combine(data["Rock"].downloadLocation, data["Rock"].assetID + "_processes.json")));

@@ -59,9 +59,9 @@ public class OutputTests
         List<OptimizationOutputDoNext.FrameAsset> cameraA = FrameData("CameraA");
         OptimizationOutputDoNext.FrameAsset cpuBound = Assert.Single(cameraA);
         Assert.Equal(5, cpuBound.FrameNumber);
-        // MSOver is the budget less the frame time, below 0 for every frame over it: the top polygon count.
-        Assert.Equal(50000, cpuBound.OptiNeeded.Polygon.Number);
-        Assert.Equal(new[] { "Rock", "Tree" }, cpuBound.OptiNeeded.Polygon.Assets.Select(a => a.actorName));
+        // 58 ms against the 30 fps budget is 24.7 ms over: the 5 heaviest assets count.
+        Assert.Equal(50000 + 20000 + 9000 + 7000 + 5000, cpuBound.OptiNeeded.Polygon.Number);
+        Assert.Equal(new[] { "Rock", "Tree", "Fence", "Bench", "Lamp", "Sign" }, cpuBound.OptiNeeded.Polygon.Assets.Select(a => a.actorName));
         Assert.Equal(0, cpuBound.OptiNeeded.Texture.Number);
         OptimizationOutputDoNext.FrameAsset gpuBound = Assert.Single(FrameData("CameraB"));
         Assert.Equal(7, gpuBound.FrameNumber);
@@ -90,7 +90,7 @@ public class OutputTests
     }
 
     [Fact]
-    public void J19_NoProfilesNoCreditsAndNothingOverBudget()
+    public void J19_NoProfilesAndNoCredits()
     {
         PlatformServer server = PlatformServer.StartLocal();
         (UnityHost host, WhereToGoBackToProjectScanner where, ApiSystem api) = Profiled(server, upload: false);
@@ -120,5 +120,23 @@ public class OutputTests
 
         Assert.True(host.RunUntil(() => where.ProjectProfilingOptiError.activeSelf, 60));
         AssertFrameData(where);
+    }
+
+    [Fact]
+    public void J19_NothingOverBudgetIsASuccess()
+    {
+        PlatformServer server = PlatformServer.StartLocal();
+        (UnityHost host, WhereToGoBackToProjectScanner where, ApiSystem api) = Profiled(server, "ProjectScanner_LOCAL", false);
+        foreach (string csv in Directory.GetFiles(api.theUserCSVLocation))
+        {
+            File.WriteAllText(csv, "EVENTS,FrameTime,GameThreadTime,GPUTime\n,16,12,14\n,20,15,18\n");
+        }
+        server.GiveCredits(1, 500);
+        where.OutputScreen.SetActive(true);
+        where.ShowUIElement(where.OutputScreen);
+
+        Assert.True(host.RunUntil(() => where.ProjectProfilingSuccess.activeSelf, 60));
+        Assert.False(where.ProjectProfilingOptiError.activeSelf);
+        Assert.Empty(Directory.GetFiles(Application.persistentDataPath, "*_frameData.json"));
     }
 }

@@ -346,6 +346,7 @@ public class OptimizationOutputDoNext : MonoBehaviour
         theProcessingPanelProgressBar.GetComponent<Slider>().value = 1;
         theProcessingPanelPercent.GetComponent<TMP_Text>().text = 100 + "%";
 
+        EverythingGood = true;
         setupStartedFinished = true;
     }
 
@@ -1215,7 +1216,7 @@ public class OptimizationOutputDoNext : MonoBehaviour
                     continue;
                 }
 
-                float frameOver = theTotalFrameDuration - theFrameTime;
+                float frameOver = theFrameTime - theTotalFrameDuration;
                 var theGameTimeString = theData["GameThreadTime"];
                 float theGameTime = float.Parse(theGameTimeString);
 

@@ -84,7 +84,8 @@ public class ApiCall : MonoBehaviour
         numberOfCameras = files.Length;
 
 
-        List<string> sortedFiles = files.OrderBy(f => File.GetCreationTime(f)).ToList();
+        files = files.OrderBy(f => File.GetCreationTime(f)).ToArray();
+        List<string> sortedFiles = files.ToList();
         if (sortedFiles.Count == 0)
         {
             theCanvas.GetComponent<WhereToGoBackToProjectScanner>().ProjectProfilingSuccess.SetActive(true);

@@ -1945,11 +1945,11 @@ public class ApiSystem : MonoBehaviour
             int uploadCounter = 0;
             foreach (var key in assetDone.Keys)
             {
-                if (key == "mesh")
+                if (key == "mesh" && assetDone[key] != "0")
                 {
                     isMesh = true;
                 }
-                if (key == "texture")
+                if (key == "texture" && assetDone[key] != "0")
                 {
                     isTexture = true;
                 }

@@ -17,8 +17,9 @@ def asset(name, polygons):
 
 
 # CameraA is CPU-bound at frame 5, CameraB GPU-bound at frame 7 (FrameTime, GameThreadTime, GPUTime in ms).
+heavy = [("Rock", 50000), ("Tree", 20000), ("Fence", 9000), ("Bench", 7000), ("Lamp", 5000), ("Sign", 1000)]
 cameras = {
-    "CameraA": ({5: (40.0, 38.0, 20.0)}, {"5": {"Rock": asset("Rock", 50000), "Tree": asset("Tree", 20000)}}),
+    "CameraA": ({5: (58.0, 55.0, 20.0)}, {"5": {name: asset(name, polygons) for name, polygons in heavy}}),
     "CameraB": ({7: (45.0, 20.0, 44.0)}, {"7": {"House": asset("House", 80000)}}),
 }
 for camera, (slow, frames) in cameras.items():
