@@ -34,6 +34,8 @@ public class RemoteExecutionBroadcastConnection : MonoBehaviour
     private UdpClient broadcastSocket;
     private Thread broadcastListenThread;
     private float lastPing;
+    // Time.time is main-thread only: the listen thread keeps its own clock.
+    private readonly System.Diagnostics.Stopwatch clock = System.Diagnostics.Stopwatch.StartNew();
 
     public List<Dictionary<string, object>> RemoteNodes
     {
@@ -107,7 +109,7 @@ public class RemoteExecutionBroadcastConnection : MonoBehaviour
                 Debug.LogError(e.ToString());
             }
 
-            var now = Time.time;
+            var now = (float)clock.Elapsed.TotalSeconds;
             BroadcastPing(now);
             nodes.TimeoutRemoteNodes(now);
             Thread.Sleep(100);
@@ -136,7 +138,7 @@ public class RemoteExecutionBroadcastConnection : MonoBehaviour
 
     private void HandlePongMessage(RemoteExecutionMessage message)
     {
-        nodes.UpdateRemoteNode(message.Source, message.Data);
+        nodes.UpdateRemoteNode(message.Source, message.Data, (float)clock.Elapsed.TotalSeconds);
     }
 
     private void BroadcastMessage(RemoteExecutionMessage message)
@@ -348,7 +350,7 @@ public class RemoteExecutionMessage
             serializationDict["data"] = Data;
         }
 
-        return JsonUtility.ToJson(serializationDict);
+        return JsonConvert.SerializeObject(serializationDict);
     }
 
     public byte[] ToJsonBytes()
@@ -361,7 +363,7 @@ public class RemoteExecutionMessage
     {
         try
         {
-            var dataDict = JsonUtility.FromJson<Dictionary<string, object>>(jsonStr);
+            var dataDict = (Dictionary<string, object>) ToPlain(JToken.Parse(jsonStr));
 
             if (!dataDict.ContainsKey("version") || (long) dataDict["version"] != 1)
             {
@@ -388,6 +390,20 @@ public class RemoteExecutionMessage
         }
 
         return false;
+    }
+
+    // JSON values as plain objects: objects as dictionaries, arrays as lists, and numbers, strings and bools.
+    private static object ToPlain(JToken token)
+    {
+        switch (token)
+        {
+            case JObject jObject:
+                return jObject.Properties().ToDictionary(p => p.Name, p => ToPlain(p.Value));
+            case JArray jArray:
+                return jArray.Select(ToPlain).ToList();
+            default:
+                return ((JValue) token).Value;
+        }
     }
 
     public bool FromJsonBytes(byte[] jsonBytes)

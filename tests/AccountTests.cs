@@ -19,7 +19,7 @@ public class AccountTests
         (UnityHost host, GameObject canvas) = LoginTests.LoginScene(server, "project");
         ApiSystem api = GameObject.Find("Manager").GetComponent<ApiSystem>();
         api.LoginTesting("demo.user@mail.example", "password");
-        Assert.True(host.RunUntil(() => api.oneTimeLogin != null));
+        Assert.True(host.RunUntil(() => !string.IsNullOrEmpty(api.oneTimeLogin)));
         GameObject good = Scene.Text("Good"), bad = Scene.Text("Bad");
         api.PasswordResetClicked("demo.user@mail.example", api.oneTimeLogin, "p@ss word+1", good, bad);
         Assert.True(host.RunUntil(() => good.GetComponent<TMP_Text>().text == "Password reset successful"));
@@ -188,7 +188,7 @@ public class AccountTests
         Assert.True(host.RunUntil(() => forgot.theWordsGood.GetComponent<TMP_Text>().text == "Your Password Has Been Reset"));
         Assert.True(host.RunUntil(() => !forgot.theUI.activeSelf && !forgot.theForgotUI.activeSelf));
         api.LoginTesting("demo.user@mail.example", "new-password");
-        Assert.True(host.RunUntil(() => api.oneTimeLogin != null));
+        Assert.True(host.RunUntil(() => !string.IsNullOrEmpty(api.oneTimeLogin)));
 
         // A server that can't be reached.
         api.serverURL = "http://127.0.0.1:9";

@@ -16,11 +16,11 @@ public class ApiSystemTests
         Assert.Equal("demo.user@mail.example", api.theUserName);
 
         api.GetUserName();
-        Assert.True(host.RunUntil(() => api.userName != null));
+        Assert.True(host.RunUntil(() => !string.IsNullOrEmpty(api.userName)));
         Assert.Equal("Demo User", api.userName);
 
         api.GetCompany();
-        Assert.True(host.RunUntil(() => api.companyID != null));
+        Assert.True(host.RunUntil(() => !string.IsNullOrEmpty(api.companyID)));
         Assert.Equal("1", api.companyID);
 
         api.hasCreditCard = true;
@@ -40,8 +40,9 @@ public class ApiSystemTests
         Assert.True(host.RunUntil(() => name != null));
         Assert.Equal("Demo Company", name);
 
+        // An asset that the platform doesn't hold is refused.
         string logged = null;
-        Application.LogCallback watch = (text, stack, type) => logged = type == LogType.Log && text.StartsWith("System.Collections.Generic.Dictionary") ? text : logged;
+        Application.LogCallback watch = (text, stack, type) => logged = text.Contains("404") ? text : logged;
         Application.logMessageReceived += watch;
         api.StartCoroutine(api.ProcessProjectCoRoutine(api.userID, api.companyID, "101", "102", "103"));
         Assert.True(host.RunUntil(() => logged != null));

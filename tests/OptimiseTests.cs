@@ -212,6 +212,13 @@ public class OptimiseTests
         Assert.DoesNotContain(kept[2], p => p.ContainsKey("decimate_amount"));
         Assert.Equal(("albedo", "2048"), (kept[2][3]["Texture_Type"], kept[2][3]["Size"]));
         Assert.Equal(".fbx", kept[2][4]["return_mesh_type"]);
+
+        // J29: a sent asset is queued for processing.
+        Dictionary<string, string> ids = api.GetIds()[0];
+        bool queued = false;
+        api.StartCoroutine(ScannerTests.Then(api.ProcessProjectCoRoutine(api.userID, api.companyID, ids["productID"], ids["projectID"], ids["assetID"]), () => queued = true));
+        Assert.True(host.RunUntil(() => queued));
+        Assert.True(server.Queued(int.Parse(ids["assetID"])));
         Dictionary<string, UploadDownloadAssetSystem.ProjectData> data = JsonConvert.DeserializeObject<Dictionary<string, UploadDownloadAssetSystem.ProjectData>>(File.ReadAllText(Directory.GetFiles(api.reprofileDataLocation).Single()));
         Assert.Equal(new[] { "House", "Rock", "Tree" }, data.Keys.OrderBy(k => k));
         Assert.True(File.Exists(Path.Combine(data["Rock"].downloadLocation, data["Rock"].assetID + "_processes.json")));

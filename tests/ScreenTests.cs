@@ -228,12 +228,6 @@ public class ScreenTests
     {
         PlatformServer server = PlatformServer.StartLocal();
         (UnityHost host, WhereToGoBackToProjectScanner where, ApiSystem api) = Account(server);
-        server.GiveCredits(1, 150);
-        bool charged = false;
-        api.StartCoroutine(ScannerTests.Then(api.ChargeUser("MyGame", "diag", "Level"), () => charged = true));
-        Assert.True(host.RunUntil(() => charged));
-        Assert.True(api.paymentSuccessful);
-
         CreditsUpdater credits = null;
         host.Build(() =>
         {
@@ -246,9 +240,22 @@ public class ScreenTests
             UnityHost.SetField(credits, "moduleCreditActivity", row);
             UnityHost.SetField(credits, "isLiveUpdating", true);
         });
-        where.CreditActivity.SetActive(true);
         TextMeshProUGUI creditsText = UnityHost.GetField<TextMeshProUGUI>(credits, "creditsText");
         VerticalLayoutGroup group = UnityHost.GetField<VerticalLayoutGroup>(credits, "activityGroup");
+
+        // No answer: no activity.
+        api.serverURL = "http://127.0.0.1:9";
+        where.CreditActivity.SetActive(true);
+        Assert.True(host.RunUntil(() => group.transform.childCount == 1));
+        Assert.Equal("0", creditsText.text);
+        Assert.Equal(" No activity found.", group.transform.GetChild(0).Find("TextItems/Details").GetComponent<TMP_Text>().text);
+
+        api.serverURL = server.Url;
+        server.GiveCredits(1, 150);
+        bool charged = false;
+        api.StartCoroutine(ScannerTests.Then(api.ChargeUser("MyGame", "diag", "Level"), () => charged = true));
+        Assert.True(host.RunUntil(() => charged));
+        Assert.True(api.paymentSuccessful);
         Assert.True(host.RunUntil(() => creditsText.text == "51"));
         Transform entry = Assert.Single(group.transform.Cast<Transform>().ToList());
         Assert.Equal("MyGame_diag", entry.Find("TextItems/Value").GetComponent<TMP_Text>().text);
@@ -262,11 +269,6 @@ public class ScreenTests
         server.GiveCredits(1, 99);
         api.StartCoroutine(ScannerTests.Then(api.ChargeUser("MyGame", "process", "Level"), () => charged = true));
         Assert.True(host.RunUntil(() => group.transform.childCount == 2 && creditsText.text == "51"));
-
-        credits.UpdateCreditsUI("");
-        host.RunFrames(1);
-        Assert.Equal("0", creditsText.text);
-        Assert.Equal(" No activity found.", Assert.Single(group.transform.Cast<Transform>().ToList()).Find("TextItems/Details").GetComponent<TMP_Text>().text);
     }
 
     [Fact]
@@ -343,7 +345,7 @@ public class ScreenTests
         string token = api.oneTimeLogin;
         api.oneTimeLogin = null;
         api.LoginTesting("demo.user@mail.example", "changed-1");
-        Assert.True(host.RunUntil(() => api.oneTimeLogin != null));
+        Assert.True(host.RunUntil(() => !string.IsNullOrEmpty(api.oneTimeLogin)));
 
         // A refused change shows the server's words, not the success.
         api.oneTimeLogin = token + "-stale";

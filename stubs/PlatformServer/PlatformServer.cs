@@ -48,6 +48,7 @@ public class PlatformAsset
 {
     public int id;
     public string name;
+    public bool queued;
     public readonly List<Dictionary<string, string>> processes = new List<Dictionary<string, string>>();
 }
 
@@ -138,6 +139,14 @@ public class PlatformServer
         lock (gate)
         {
             return assets[assetId].processes.ToList();
+        }
+    }
+
+    public bool Queued(int assetId)
+    {
+        lock (gate)
+        {
+            return assets[assetId].queued;
         }
     }
 
@@ -523,7 +532,18 @@ public class PlatformServer
         };
         company.MapPost("/products/{p:int}/projects/{pr:int}/assets/{a:int}/lods/{l:int}/Processes", (int a, HttpRequest request) => keepProcess(a, request));
         company.MapPost("/products/{p:int}/projects/{pr:int}/assets/{a:int}/lods/{l:int}/Texture", (int a, HttpRequest request) => keepProcess(a, request));
-        company.MapPost("/products/{p:int}/projects/{pr:int}/assets/{a:int}/", (int u, int c, int p, int pr, int a) => Results.Json(new { state = "queued", asset_id = a, product_id = p, project_id = pr }));
+        company.MapPost("/products/{p:int}/projects/{pr:int}/assets/{a:int}/", (int p, int pr, int a) =>
+        {
+            lock (gate)
+            {
+                if (!assets.TryGetValue(a, out PlatformAsset asset))
+                {
+                    return Detail(404, "No such asset");
+                }
+                asset.queued = true;
+                return Results.Json(new { state = "queued", asset_id = asset.id, asset_name = asset.name, product_id = p, project_id = pr });
+            }
+        });
         company.MapGet("/products/{p:int}/projects/{pr:int}/assets/{a:int}", (int a) =>
         {
             lock (gate)

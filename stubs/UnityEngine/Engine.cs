@@ -4,8 +4,9 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Threading;
 using Newtonsoft.Json;
-using Newtonsoft.Json.Linq;
+using Newtonsoft.Json.Serialization;
 
 namespace UnityEngine
 {
@@ -97,7 +98,22 @@ namespace UnityEngine
 
     public static class Time
     {
-        public static float time { get; internal set; }
+        internal static Thread mainThread;
+        private static float timeValue;
+
+        // As in Unity, only the main thread may read it.
+        public static float time
+        {
+            get
+            {
+                if (mainThread != null && Thread.CurrentThread != mainThread)
+                {
+                    throw new UnityException("get_time can only be called from the main thread.");
+                }
+                return timeValue;
+            }
+            internal set { timeValue = value; }
+        }
 
         public static float deltaTime { get; internal set; }
 
@@ -185,52 +201,49 @@ namespace UnityEngine
 
     public static class JsonUtility
     {
+        private static readonly JsonSerializerSettings settings = new JsonSerializerSettings { ContractResolver = new NoDictionaryResolver() };
+
         public static T FromJson<T>(string json)
         {
-            return JsonConvert.DeserializeObject<T>(json, new PlainObjectConverter());
-        }
-
-        // Values typed object come back as Dictionary<string, object>, List<object>, long, double, string or bool.
-        private class PlainObjectConverter : JsonConverter
-        {
-            public override bool CanConvert(Type objectType)
-            {
-                return objectType == typeof(object);
-            }
-
-            public override object ReadJson(JsonReader reader, Type objectType, object existingValue, JsonSerializer serializer)
-            {
-                return Plain(JToken.Load(reader));
-            }
-
-            private static object Plain(JToken token)
-            {
-                switch (token)
-                {
-                    case JObject o:
-                        return o.Properties().ToDictionary(p => p.Name, p => Plain(p.Value));
-                    case JArray a:
-                        return a.Select(Plain).ToList();
-                    case JValue v:
-                        return v.Value;
-                    default:
-                        return null;
-                }
-            }
-
-            public override bool CanWrite
-            {
-                get { return false; }
-            }
-
-            public override void WriteJson(JsonWriter writer, object value, JsonSerializer serializer)
-            {
-            }
+            return JsonConvert.DeserializeObject<T>(json, settings);
         }
 
         public static string ToJson(object obj, bool prettyPrint = false)
         {
-            return JsonConvert.SerializeObject(obj, prettyPrint ? Formatting.Indented : Formatting.None);
+            return JsonConvert.SerializeObject(obj, prettyPrint ? Formatting.Indented : Formatting.None, settings);
+        }
+
+        // Unity's serializer has no dictionaries: a dictionary is written as "{}" and read back empty, and a
+        // dictionary field is left out.
+        private class NoDictionaryResolver : DefaultContractResolver
+        {
+            private static bool IsDictionary(Type type)
+            {
+                return type.IsGenericType && type.GetGenericTypeDefinition() == typeof(Dictionary<,>);
+            }
+
+            protected override JsonContract CreateContract(Type objectType)
+            {
+                if (!IsDictionary(objectType))
+                {
+                    return base.CreateContract(objectType);
+                }
+                JsonObjectContract contract = CreateObjectContract(objectType);
+                contract.Properties.Clear();
+                return contract;
+            }
+
+            protected override IList<JsonProperty> CreateProperties(Type type, MemberSerialization memberSerialization)
+            {
+                return base.CreateProperties(type, memberSerialization).Where(p => !IsDictionary(p.PropertyType)).ToList();
+            }
+        }
+    }
+
+    public class UnityException : Exception
+    {
+        public UnityException(string message) : base(message)
+        {
         }
     }
 

@@ -32,6 +32,7 @@ namespace UnityEngine
         {
             current = this;
             Application.persistentDataPathValue = persistentDataPath;
+            Time.mainThread = Thread.CurrentThread;
             Time.time = 0f;
             Time.deltaTime = FrameStep;
             Time.frameCount = 0;

@@ -215,7 +215,7 @@ namespace UnityEngine
             return c;
         }
 
-        // As Unity's serializer does, serialized lists and arrays are never null.
+        // As Unity's serializer does, serialized strings, lists and arrays are never null.
         private static void InitializeSerializedCollections(Component c)
         {
             for (Type t = c.GetType(); t != null && t.Assembly != typeof(Object).Assembly; t = t.BaseType)
@@ -224,7 +224,11 @@ namespace UnityEngine
                 {
                     bool serialized = f.IsPublic || f.IsDefined(typeof(SerializeField));
                     bool list = f.FieldType.IsGenericType && f.FieldType.GetGenericTypeDefinition() == typeof(List<>);
-                    if (serialized && f.GetValue(c) == null && (list || f.FieldType.IsArray))
+                    if (serialized && f.GetValue(c) == null && f.FieldType == typeof(string))
+                    {
+                        f.SetValue(c, "");
+                    }
+                    else if (serialized && f.GetValue(c) == null && (list || f.FieldType.IsArray))
                     {
                         f.SetValue(c, list ? Activator.CreateInstance(f.FieldType) : Array.CreateInstance(f.FieldType.GetElementType(), 0));
                     }

@@ -371,7 +371,7 @@ public class ApiSystem : MonoBehaviour
     public IEnumerator UserGetCreditCardInfo(GameObject noCard, GameObject noCardPlaceHolderWords, GameObject hasCard, GameObject hasCardParent)
     {
         GetCompany();
-        while (companyID == null)
+        while (string.IsNullOrEmpty(companyID))
         {
             yield return new WaitForEndOfFrame();
         }
