@@ -223,12 +223,16 @@ namespace UnityEngine
                 foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
                 {
                     bool serialized = f.IsPublic || f.IsDefined(typeof(SerializeField));
+                    if (!serialized || f.GetValue(c) != null)
+                    {
+                        continue;
+                    }
                     bool list = f.FieldType.IsGenericType && f.FieldType.GetGenericTypeDefinition() == typeof(List<>);
-                    if (serialized && f.GetValue(c) == null && f.FieldType == typeof(string))
+                    if (f.FieldType == typeof(string))
                     {
                         f.SetValue(c, "");
                     }
-                    else if (serialized && f.GetValue(c) == null && (list || f.FieldType.IsArray))
+                    else if (list || f.FieldType.IsArray)
                     {
                         f.SetValue(c, list ? Activator.CreateInstance(f.FieldType) : Array.CreateInstance(f.FieldType.GetElementType(), 0));
                     }
