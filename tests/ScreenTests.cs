@@ -353,5 +353,12 @@ public class ScreenTests
         Assert.True(host.RunUntil(() => failure.activeSelf));
         Assert.Equal("Server gives error: One Time Key is Incorrect", failure.GetComponent<TMP_Text>().text);
         Assert.False(success.activeSelf);
+
+        // So does a change that reaches no server.
+        failure.SetActive(false);
+        api.serverURL = "http://127.0.0.1:9";
+        settings.OnClickResetPassword();
+        Assert.True(host.RunUntil(() => failure.activeSelf));
+        Assert.False(success.activeSelf);
     }
 }
