@@ -509,7 +509,7 @@ public class OptimizationOutputDoNext : MonoBehaviour
 
         DateTime csvFileTime = File.GetCreationTime(clientFilePathfile);
 
-        var url = theManager.GetComponent<ApiSystem>().serverURL + "/applicationapi/v1/apps/unreal-engine-profiler/process?user_id=" + userId + "&one_time_token=" + oneTimeToken + "&version=" + version + "&companyID=" + companyID + "&locationID=" + locationID + "&stageID=" + stageID;
+        var url = theManager.GetComponent<ApiSystem>().apiURL + "/apps/unreal-engine-profiler/process?user_id=" + userId + "&one_time_token=" + oneTimeToken + "&version=" + version + "&companyID=" + companyID + "&locationID=" + locationID + "&stageID=" + stageID;
 
         List<IMultipartFormSection> formData = new List<IMultipartFormSection>();
 
@@ -622,7 +622,7 @@ public class OptimizationOutputDoNext : MonoBehaviour
             theProcessingPanelProgressBar.GetComponent<Slider>().value = 0;
             theProcessingPanelPercent.GetComponent<TMP_Text>().text = 0 + "%";
 
-            var downloadUrl = theManager.GetComponent<ApiSystem>().serverURL + "/applicationapi/v1/apps/unreal-engine-profiler/users/" + userId + "/location/" + theOutputFromTheEndpoint["endpoint"] + "?one_time_token=" + oneTimeToken;
+            var downloadUrl = theManager.GetComponent<ApiSystem>().apiURL + "/apps/unreal-engine-profiler/users/" + userId + "/location/" + theOutputFromTheEndpoint["endpoint"] + "?one_time_token=" + oneTimeToken;
 
             using (UnityWebRequest request = UnityWebRequest.Get(downloadUrl))
             {

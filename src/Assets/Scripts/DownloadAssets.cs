@@ -39,7 +39,7 @@ public class DownloadAssets : MonoBehaviour
         {
             apiCall.header.GetComponent<TMP_Text>().text = "Downloading the Profiler";
             string query = "?user_id=" + apiSystem.userID + "&one_time_token=" + UnityWebRequest.EscapeURL(apiSystem.oneTimeLogin);
-            string profilerUrl = apiSystem.serverURL + "/applicationapi/v1/apps/unreal-engine-profiler/";
+            string profilerUrl = apiSystem.apiURL + "/apps/unreal-engine-profiler/";
             string packageName;
             using (UnityWebRequest www = UnityWebRequest.Get(profilerUrl + "package" + query))
             {

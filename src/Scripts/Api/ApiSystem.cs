@@ -50,7 +50,7 @@ public class ApiSystem : MonoBehaviour
     // Start is called before the first frame update
     public string serverURL = "https://platform.example";
     public string processingFilesURL = "http://192.168.14.23";
-    string apiURL => serverURL + "/applicationapi/v1";
+    public string apiURL => serverURL + "/applicationapi/v1";
     void Start()
     {
         theManager = gameObject;
@@ -1100,7 +1100,7 @@ public class ApiSystem : MonoBehaviour
 
     private IEnumerator GetResponseCallLogin(string email, string password)
     {
-        string url = $"{serverURL}/applicationapi/v1/login/";
+        string url = $"{apiURL}/login/";
         url += "?email=" + UnityWebRequest.EscapeURL(email);
         url += "&password=" + UnityWebRequest.EscapeURL(password);
 
@@ -1168,7 +1168,7 @@ public class ApiSystem : MonoBehaviour
 
     private IEnumerator UploadProfilerCoroutine(string userID, string oneTimeToken, string version, string location, string stageName, string fileLocation)
     {
-        string url = $"{serverURL}/applicationapi/v1/apps/unreal-engine-profiler/upload";
+        string url = $"{apiURL}/apps/unreal-engine-profiler/upload";
         int userIDInt = int.Parse(userID);
 
         WWWForm form = new WWWForm();
@@ -2164,7 +2164,7 @@ public class ApiSystem : MonoBehaviour
 
     private IEnumerator GetUserNameCoroutine()
     {
-        string url = $"{serverURL}/applicationapi/v1/users/{userID}?one_time_token={oneTimeLogin}";
+        string url = $"{apiURL}/users/{userID}?one_time_token={oneTimeLogin}";
 
         using (UnityWebRequest request = UnityWebRequest.Get(url))
         {

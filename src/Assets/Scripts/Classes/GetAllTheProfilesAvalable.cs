@@ -22,7 +22,7 @@ public class GetAllTheProfilesAvalable : MonoBehaviour
         TMP_Dropdown theDropdown = GetComponentInChildren<TMP_Dropdown>(true);
         noProfiles.SetActive(false);
 
-        string url = apiSystem.serverURL + "/applicationapi/v1/apps/unreal-engine-profiler/profiles?user_id=" + apiSystem.userID + "&one_time_token=" + UnityWebRequest.EscapeURL(apiSystem.oneTimeLogin);
+        string url = apiSystem.apiURL + "/apps/unreal-engine-profiler/profiles?user_id=" + apiSystem.userID + "&one_time_token=" + UnityWebRequest.EscapeURL(apiSystem.oneTimeLogin);
         using (UnityWebRequest www = UnityWebRequest.Get(url))
         {
             yield return www.SendWebRequest();
