@@ -36,7 +36,7 @@ public class ResetPasswordManager : MonoBehaviour
         form.AddField("email", email);
 
         // Send the POST request with the form data
-        UnityWebRequest www = UnityWebRequest.Post(resetPasswordApiUrl, form);
+        using UnityWebRequest www = UnityWebRequest.Post(resetPasswordApiUrl, form);
 
         yield return www.SendWebRequest();
 

@@ -237,14 +237,21 @@ public class RemoteExecutionCommandConnection : MonoBehaviour
     private RemoteExecutionMessage ReceiveMessage(string expectedType)
     {
         var dataBuffer = new byte[8192];
-        var bytesRead = commandChannelSocket.Receive(dataBuffer);
+        var received = new List<byte>();
+        int bytesRead;
 
-        if (bytesRead > 0)
+        // A message may come in several reads: read until the received bytes make whole JSON.
+        while ((bytesRead = commandChannelSocket.Receive(dataBuffer)) > 0)
         {
+            received.AddRange(dataBuffer.Take(bytesRead));
             var message = new RemoteExecutionMessage(null, null);
-            if (message.FromJsonBytes(dataBuffer.Take(bytesRead).ToArray()) && message.PassesReceiveFilter(NodeId) && message.Type == expectedType)
+            if (message.FromJsonBytes(received.ToArray()))
             {
-                return message;
+                if (message.PassesReceiveFilter(NodeId) && message.Type == expectedType)
+                {
+                    return message;
+                }
+                break;
             }
         }
 
@@ -552,7 +559,7 @@ public class SceneProfilerStartUnrealProfiler
         string unrealLocation2_new = unrealLocation2.Replace("\\", "/");
 
         
-        byte[] bytes = System.Text.Encoding.Default.GetBytes(unrealLocation2_new);
+        byte[] bytes = System.Text.Encoding.UTF8.GetBytes(unrealLocation2_new);
         string unrealLocation3 = System.Text.Encoding.UTF8.GetString(bytes);
 
 
@@ -610,7 +617,7 @@ public class SceneProfilerStartUnrealProfiler
         string unrealLocation2_new = unrealLocation2.Replace("\\", "/");
 
 
-        byte[] bytes = System.Text.Encoding.Default.GetBytes(unrealLocation2_new);
+        byte[] bytes = System.Text.Encoding.UTF8.GetBytes(unrealLocation2_new);
         string unrealLocation3 = System.Text.Encoding.UTF8.GetString(bytes);
 
         string projectLocation2 = this.ProjectLocation.Replace("\\", "/") + "/Profiler_UE5.uproject";
@@ -792,7 +799,7 @@ public class SettingsButtons : MonoBehaviour
 
     private void Awake()
     {
-        if (_buttons.Count > 1)
+        if (_buttons.Count > 0)
         {
             foreach (var button in _buttons)
             {
@@ -916,7 +923,7 @@ public class SettingsButtons : MonoBehaviour
 
     private bool IsValidEmail(string email)
     {
-        return Regex.IsMatch(email, @"^\w+@[a-zA-Z_]+?\.[a-zA-Z]{2,3}$");
+        return Regex.IsMatch(email, @"^[a-zA-Z0-9._%+-]+@[a-zA-Z0-9.-]+\.[a-zA-Z]{2,}$");
     }
     
     public void OnClickSaveChanges()
@@ -963,7 +970,7 @@ public class SettingsButtons : MonoBehaviour
 
 
 
-            string newPassword2 = newPassword.text;
+            string newPassword2 = newPasswordInputField.text;
             string theEmail = theManager.GetComponent<ApiSystem>().email;
             string oneTimeLogin = theManager.GetComponent<ApiSystem>().oneTimeLogin;
             theManager.GetComponent<ApiSystem>().PasswordResetClicked(theEmail, oneTimeLogin, newPassword2, textPassswordSuccessMessage, textPassswordWarningMessage);

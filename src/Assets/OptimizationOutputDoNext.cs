@@ -357,7 +357,6 @@ public class OptimizationOutputDoNext : MonoBehaviour
             yield return new WaitForSeconds(0.1f);
         }
         yield return StartCoroutine(UploadData(currentNumber));
-        success = true;
     }
 
     private IEnumerator LoopThroughTheClientFiles(int currentNumber)
@@ -384,6 +383,7 @@ public class OptimizationOutputDoNext : MonoBehaviour
 
     private IEnumerator ProcessDataLocally(int currentNumber)
     {
+        success = false;
         String[] filesInDirectory = System.IO.Directory.GetFiles(clientProjectPath); // Get all files in the directory
         string clientFilePathfile = filesInDirectory[currentNumber];
 
@@ -992,17 +992,14 @@ public class OptimizationOutputDoNext : MonoBehaviour
                                             catch (Exception ex)
                                             {
                                                 System.Console.WriteLine("Error: " + ex.Message);
-                                                StartCoroutine(LoopThroughTheClientFiles(currentNumber));
                                             }
                                             UnityEngine.Debug.Log("Unexpected texture size format for frame: " + frame + ", asset: " + asset + ", material: " + material + ", texture: " + texture + ". Expected '_'-separated string, got " + textureSizeString);
-                                            StartCoroutine(LoopThroughTheClientFiles(currentNumber));
                                             continue; // Skip this iteration
                                         }
                                     }
                                     catch (Exception ex)
                                     {
                                         UnityEngine.Debug.Log("Error getting or processing texture size for frame: " + frame + ", asset: " + asset + ", material: " + material + ", texture: " + texture + ". Error: " + ex.Message);
-                                        StartCoroutine(LoopThroughTheClientFiles(currentNumber));
                                         continue; // Skip this iteration
                                     }
 
@@ -1251,6 +1248,10 @@ public class OptimizationOutputDoNext : MonoBehaviour
 
     private AssetInfo GetAllTheData(JObject jsonInfo, string frameName, string assetIDNumber)
     {
+        if (jsonInfo[frameName][assetIDNumber]["PolygonCount"] == null)
+        {
+            return null;
+        }
         // Directly create AssetInfo instance
         AssetInfo theAssetData = new AssetInfo
         {

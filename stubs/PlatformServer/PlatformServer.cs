@@ -293,7 +293,6 @@ public class PlatformServer
         // Sign-in: ApiSystem.SomeoneClickedApiCall, LoginTesting, UserPuttingNewPayments, CallLogin; ApiCallSystem.
         v1.MapPost("/login/", FormLogin);
         v1.MapPost("/web/login", FormLogin);
-        v1.MapGet("/login/", (string email, string password) => Login(email, password));
 
         // Password reset: ApiSystem.PasswordResetApiCallClicked, FinishForgotPasswordResetClicked, PasswordResetClicked; ResetPasswordManager.
         v1.MapPost("/workflows/reset_password/", async (HttpRequest request) =>

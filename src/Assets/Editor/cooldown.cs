@@ -88,7 +88,7 @@ public class cooldown : MonoBehaviour
                     File.Copy(fileName, targetPath, true);
                     Debug.Log("File copied to: " + targetPath);
                 }
-                catch (IOException ex)
+                catch (System.Exception ex) when (ex is IOException || ex is System.UnauthorizedAccessException)
                 {
                     Debug.LogError("Failed to copy " + fileName + " to " + targetPath + ": " + ex.Message);
                 }

@@ -111,8 +111,8 @@ public class CameraProfiler : MonoBehaviour
             }
             else if(modifiedLine.StartsWith("tempFileLocation"))
             {
-                mapLocation = mapLocation.Replace("\\", "/");
-                modifiedLine = string.Format("tempFileLocation = '{0}'", mapLocation);
+                tempFileLocation = tempFileLocation.Replace("\\", "/");
+                modifiedLine = string.Format("tempFileLocation = '{0}'", tempFileLocation);
             }
             modifiedLines.Add(modifiedLine); ;
         }

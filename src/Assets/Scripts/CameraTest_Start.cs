@@ -45,8 +45,9 @@ public class CameraTest_Start
             CreateNoWindow = true
         };
 
-        Process process = new Process { StartInfo = startInfo };
+        using Process process = new Process { StartInfo = startInfo };
         process.Start();
+        process.StandardOutput.ReadToEnd();
         process.WaitForExit();
     }
 }

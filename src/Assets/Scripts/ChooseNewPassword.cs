@@ -92,7 +92,10 @@ public class ChooseNewPassword : MonoBehaviour
 
     private void OnDisable()
     {
-        apiSystem.OnPasswordResetComplete -= HandlePasswordResetComplete;
+        if (apiSystem)
+        {
+            apiSystem.OnPasswordResetComplete -= HandlePasswordResetComplete;
+        }
 
         emailInputField.onValueChanged.RemoveListener(OnEmailValueChanged);
         newPasswordInputField.onValueChanged.RemoveListener(OnPasswordValueChanged);

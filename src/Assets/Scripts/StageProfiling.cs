@@ -43,7 +43,6 @@ public class StageProfiling : MonoBehaviour
     {
         theManager = GameObject.Find("Manager");
         StartCoroutine(ProfilingProgressBarCoRoutine());
-        ProfileComplete();
 
     }
     public IEnumerator ProfilingProgressBarCoRoutine()
@@ -128,6 +127,7 @@ public class StageProfiling : MonoBehaviour
             if (theFolders.Length > 0)
             {
                 string latestDirectory = theFolders[theFolders.Length - 1];
+                projectLocation = latestDirectory;
                 yield return new WaitForSeconds(.1f);
                 profilingText.GetComponent<TMP_Text>().text = "Profiler";
                 profilingSecondaryText.GetComponent<TMP_Text>().text = "Launching";
@@ -160,8 +160,8 @@ public class StageProfiling : MonoBehaviour
     public void RunProfiler(string unrealLocation, string projectLocation, string mapLocation)
     {
         String[] theFolders = Directory.GetDirectories(Path.Join(Application.persistentDataPath, "Profiler"), "*", SearchOption.TopDirectoryOnly);
-        string projectFileLocation = Path.Combine(theFolders[0], "Profiler_UE5.uproject");
-        string pythonScript = Path.Combine(theFolders[0], "PythonScripts", "Combined", "Scene_Profiler.py");
+        string projectFileLocation = Path.Combine(projectLocation, "Profiler_UE5.uproject");
+        string pythonScript = Path.Combine(projectLocation, "PythonScripts", "Combined", "Scene_Profiler.py");
 
         ThisSceneProfilerStartUnreal.ThisSceneProfilerStartUnrealRun(unrealLocation, projectLocation, mapLocation, pythonScript);
 

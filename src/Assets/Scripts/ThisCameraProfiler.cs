@@ -66,8 +66,9 @@ public class ThisCameraProfiler
             CreateNoWindow = true
         };
 
-        Process process = new Process { StartInfo = startInfo };
+        using Process process = new Process { StartInfo = startInfo };
         process.Start();
+        process.StandardOutput.ReadToEnd();
         process.WaitForExit();
     }
 }

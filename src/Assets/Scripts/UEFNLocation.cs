@@ -50,6 +50,8 @@ public class UEFNLocation : MonoBehaviour
         }
         else
         {
+            DownloadButton.SetActive(true);
+            NewDownloadButton.SetActive(false);
             string errorWords = "Can Not Find Assets.digest.verse file";
             theErrorWords.GetComponent<TMP_Text>().text = errorWords;
             theErrorWords.gameObject.SetActive(true);

@@ -167,6 +167,7 @@ public class Upload : MonoBehaviour
         foreach (string file in files)
         {
             string destFile = Path.Combine(destDir, Path.GetFileName(file));
+            File.Delete(destFile);
             File.Move(file, destFile);
         }
 

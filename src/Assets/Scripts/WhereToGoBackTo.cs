@@ -128,7 +128,10 @@ public class WhereToGoBackTo : MonoBehaviour
             if (LastPannel == everyScreenInOrder[i])
             {
                 everyScreenInOrder[i].SetActive(true);
-                everyScreenInOrder[i + 1].SetActive(false);
+                if (i + 1 < everyScreenInOrder.Count)
+                {
+                    everyScreenInOrder[i + 1].SetActive(false);
+                }
                 LastPannel = everyScreenInOrder[Mathf.Max(i - 1, 0)];
             }
         }

@@ -455,6 +455,12 @@ public class WhereToGoBackToProjectScanner : MonoBehaviour
             //And see if the name of my current panel matches up with the one thats i'm currently in
             if (currentUIElement.name == UIElements[i].name)
             {
+                if (i == 0)
+                {
+                    // The first page has none before it: the popup closes and the page stays.
+                    Back.SetActive(false);
+                    return;
+                }
                 //After that, get the previous element to see where I want to go back to
                 if (UIElements[i - 1].name == SystemProfiling.name)
                 {

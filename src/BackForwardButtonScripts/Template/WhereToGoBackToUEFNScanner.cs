@@ -418,6 +418,12 @@ public class WhereToGoBackToUEFNScanner : MonoBehaviour
         {
             if (currentUIElement.name == UIElements[i].name)
             {
+                if (i == 0)
+                {
+                    // The first page has none before it: the popup closes and the page stays.
+                    Back.SetActive(false);
+                    return;
+                }
                 if (UIElements[(i - 1)].name == SystemProfiling.name)
                 {
                     if (SystemProfiling.GetComponent<ProjectProfiling>().doWeHaveData == false)

@@ -885,7 +885,7 @@ public class ApiSystem : MonoBehaviour
         {
             doneCheckingDownloadProfiler = true;
             installed = false;
-            yield return null;
+            yield break;
         }
         string theDownloadedVersionString = "0";
         try
@@ -1051,7 +1051,7 @@ public class ApiSystem : MonoBehaviour
         string baseUrl = $"{apiURL}/apps/unreal-engine-profiler/upload?user_id={userIDInt}&one_time_token={oneTimeToken}&version={unrealVersion}&location={UnityWebRequest.EscapeURL(location)}&stageName={UnityWebRequest.EscapeURL(stageName)}";
 
         using HttpClient client = new HttpClient();
-        HttpRequestMessage request = new HttpRequestMessage(HttpMethod.Post, baseUrl);
+        using HttpRequestMessage request = new HttpRequestMessage(HttpMethod.Post, baseUrl);
         request.Headers.Add("user_id", userID);
 
         MultipartFormDataContent formData = new MultipartFormDataContent();
@@ -1101,11 +1101,11 @@ public class ApiSystem : MonoBehaviour
     private IEnumerator GetResponseCallLogin(string email, string password)
     {
         string url = $"{apiURL}/login/";
-        url += "?email=" + UnityWebRequest.EscapeURL(email);
-        url += "&password=" + UnityWebRequest.EscapeURL(password);
+        WWWForm form = new WWWForm();
+        form.AddField("email", UnityWebRequest.EscapeURL(email));
+        form.AddField("password", UnityWebRequest.EscapeURL(password));
 
-
-        using (UnityWebRequest webRequest = UnityWebRequest.Get(url))
+        using (UnityWebRequest webRequest = UnityWebRequest.Post(url, form))
         {
             webRequest.SetRequestHeader("Accept", "application/json");
 
@@ -1129,7 +1129,7 @@ public class ApiSystem : MonoBehaviour
     }
     public IEnumerator GetCompanyCoroutine()
     {
-        if(userID == "" || userID == null)
+        while(userID == "" || userID == null)
         {
             yield return new WaitForSeconds(5f);
         }
@@ -1683,7 +1683,7 @@ public class ApiSystem : MonoBehaviour
                 byte[] response = webRequest.downloadHandler.data;
                 var responseString = webRequest.downloadHandler.text;
 
-                Dictionary<string, object> responseToPass = JsonUtility.FromJson<Dictionary<string, object>>(responseString);
+                Dictionary<string, object> responseToPass = JsonConvert.DeserializeObject<Dictionary<string, object>>(responseString);
 
                 Debug.Log(responseToPass);
 
@@ -2145,7 +2145,7 @@ public class ApiSystem : MonoBehaviour
                 Debug.Log($"Directory starting with 'Profiler_' found: {directory}");
                 theAppDataBaseDirectory = directory;
                 theAppDataProfilerDirectory = $"{theAppDataBaseDirectory}/Saved/Profiling/CSV";
-                
+                break;
             }
             else
             {

@@ -83,7 +83,7 @@ public class PopulateAssetsToOptimize : MonoBehaviour
 
     public void MoveForward()
     {
-      frameAssets.Clear();
+      frameAssets?.Clear();
       frameAssets = null;
       theCanvas.GetComponent<ApiCall>().currentIteration = theCanvas.GetComponent<ApiCall>().currentIteration + 1;
       if(theCanvas.GetComponent<ApiCall>().currentIteration <= theCanvas.GetComponent<ApiCall>().numberOfCameras)
@@ -104,7 +104,7 @@ public class PopulateAssetsToOptimize : MonoBehaviour
 
     public void MoveBackward()
     {
-      frameAssets.Clear();
+      frameAssets?.Clear();
       frameAssets = null;
       theCanvas.GetComponent<ApiCall>().currentIteration = theCanvas.GetComponent<ApiCall>().currentIteration - 1;
       
@@ -226,14 +226,21 @@ public class PopulateAssetsToOptimize : MonoBehaviour
           }
           else
           {
-            using (System.Drawing.Image theImage = System.Drawing.Image.FromFile(size))
+            try
             {
-              string width = theImage.Width.ToString();
-              string height = theImage.Height.ToString();
-              Console.WriteLine("Width: " + width + ", Height: " + height);
-              sizes = new string[] { width, height };
-              int x = int.Parse(sizes[0]) * int.Parse(sizes[1]);
-              theTotalTextureSize = theTotalTextureSize + x;
+              using (System.Drawing.Image theImage = System.Drawing.Image.FromFile(size))
+              {
+                string width = theImage.Width.ToString();
+                string height = theImage.Height.ToString();
+                Console.WriteLine("Width: " + width + ", Height: " + height);
+                sizes = new string[] { width, height };
+                int x = int.Parse(sizes[0]) * int.Parse(sizes[1]);
+                theTotalTextureSize = theTotalTextureSize + x;
+              }
+            }
+            catch
+            {
+              // An unreadable image counts as no size, as in GetPerTextureSizes.
             }
           }
         }
@@ -326,6 +333,7 @@ public class PopulateAssetsToOptimize : MonoBehaviour
     public void MakeTheAssetsToClick()
     {
       theAssets = new List<OptimizationOutputDoNext.AssetInfo>();
+      bool aTargetUnmet = false;
       foreach(OptimizationOutputDoNext.FrameAsset FA in frameAssets)
       {
         int TextureNumber = FA.OptiNeeded.Texture.Number;
@@ -364,12 +372,13 @@ public class PopulateAssetsToOptimize : MonoBehaviour
           }
         }
 
-        if(PolygonNumber > 0)
+        aTargetUnmet = aTargetUnmet || PolygonNumber > 0;
+        if(aTargetUnmet)
         {
           acceptButton.SetActive(false);
           waitForSelectButton.SetActive(true);
         }
-        else if(PolygonNumber <= 0)
+        else
         {
           acceptButton.SetActive(true);
           waitForSelectButton.SetActive(false);
@@ -414,12 +423,13 @@ public class PopulateAssetsToOptimize : MonoBehaviour
             }
         }
 
-        if(TextureNumber > 0)
+        aTargetUnmet = aTargetUnmet || TextureNumber > 0;
+        if(aTargetUnmet)
         {
           acceptButton.SetActive(false);
           waitForSelectButton.SetActive(true);
         }
-        else if(TextureNumber <= 0)
+        else
         {
           acceptButton.SetActive(true);
           waitForSelectButton.SetActive(false);

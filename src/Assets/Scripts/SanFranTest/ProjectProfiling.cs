@@ -106,7 +106,7 @@ public class ProjectProfiling : MonoBehaviour
                     yield return new WaitForEndOfFrame();
                     profilingSecondaryText.GetComponent<TMP_Text>().text = "Unzipping. This can take some time. The system will appear unresponsive.";
                     System.IO.Compression.ZipFile.ExtractToDirectory(thisFile, theProfilerDirectory);
-                    unrealProjectLocation = thisFile.Split(".")[0];
+                    unrealProjectLocation = Path.Combine(Path.GetDirectoryName(thisFile), Path.GetFileNameWithoutExtension(thisFile));
                     // Check if the directory was created successfully
                     if (System.IO.Directory.Exists(unrealProjectLocation))
                     {
@@ -171,11 +171,11 @@ public class ProjectProfiling : MonoBehaviour
 
         string[] dirs = Directory.GetDirectories(theProfilerDirectory, "*", SearchOption.TopDirectoryOnly);
 
-        string thePythonScriptCheck = Path.Combine(dirs[0], "PythonScripts", "Combined", "Scene_Profiler_Test.py");
+        string thePythonScriptCheck = Path.Combine(projectLocation, "PythonScripts", "Combined", "Scene_Profiler_Test.py");
 
         ThisSceneProfilerCheckUnreal.ThisSceneProfilerCheckUnrealRun(unrealLocation, projectLocation, mapLocation, thePythonScriptCheck);
 
-        string thePythonScript = Path.Combine(dirs[0], "PythonScripts", "Combined", "Scene_Profiler.py");
+        string thePythonScript = Path.Combine(projectLocation, "PythonScripts", "Combined", "Scene_Profiler.py");
 
         ThisSceneProfilerStartUnreal.ThisSceneProfilerStartUnrealRun(unrealLocation, projectLocation, mapLocation, thePythonScript);
 

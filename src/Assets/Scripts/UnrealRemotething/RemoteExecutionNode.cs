@@ -1,7 +1,7 @@
 using UnityEngine;
 using System.Collections.Generic;
 
-public class RemoteExecutionNode : MonoBehaviour
+public class RemoteExecutionNode
 {
     public Dictionary<string, object> data;
     float lastPong;

@@ -52,11 +52,12 @@ public class ImportToUnrealSystem
                 CreateNoWindow = true
             };
 
-            Process process = new Process()
+            using Process process = new Process()
             {
                 StartInfo = startInfo
             };
             process.Start();
+            process.StandardOutput.ReadToEnd();
 
             process.WaitForExit();
         }

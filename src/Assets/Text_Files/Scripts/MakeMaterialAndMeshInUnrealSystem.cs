@@ -52,11 +52,12 @@ public class MakeMaterialAndMeshInUnrealSystem
                 CreateNoWindow = true
             };
 
-            Process process = new Process()
+            using Process process = new Process()
             {
                 StartInfo = startInfo
             };
             process.Start();
+            process.StandardOutput.ReadToEnd();
             process.WaitForExit();
         }
         catch (Exception ex)
