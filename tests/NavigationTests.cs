@@ -18,6 +18,12 @@ public class NavigationTests
         Assert.True(where.Install.activeSelf);
         Assert.Same(where.gameObject, GameObject.Find("Manager").GetComponent<ApiSystem>().theCanvas);
 
+        // Back on the first page stays there.
+        where.GoToPreviousUIElement();
+        where.OnPopupBackButton();
+        Assert.True(where.Install.activeSelf);
+        Assert.False(where.Back.activeSelf);
+
         where.ShowUIElement(where.Install);
         Assert.True(where.ProjectLocationPanel.activeSelf);
         Assert.False(where.Install.activeSelf);
@@ -82,6 +88,10 @@ public class NavigationTests
         });
         host.RunFrames(3);
 
+        uefn.Back.SetActive(true);
+        uefn.OnPopupBackButton();
+        Assert.True(uefn.Install.activeSelf);
+        Assert.False(uefn.Back.activeSelf);
         uefn.ShowUIElement(uefn.Install);
         Assert.True(uefn.ProjectLocationPanel.activeSelf);
         uefn.SetTheCurrentUIElement(uefn.SystemProfiling);
@@ -101,6 +111,9 @@ public class NavigationTests
         stage.GoingBack();
         Assert.True(stage.InstallScreen.activeSelf);
         Assert.False(stage.LocationScreen0201.activeSelf);
+        stage.ClickingForwardBack(stage.UploadScreen0501);
+        stage.GoingBack();
+        Assert.True(stage.UploadScreen0501.activeSelf);
 
         stage.Reboot();
         host.RunFrames(1);

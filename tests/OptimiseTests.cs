@@ -159,6 +159,26 @@ public class OptimiseTests
     }
 
     [Fact]
+    public void J20_AnUnmetTargetKeepsAcceptOffAndAnUnreadableTextureCountsNothing()
+    {
+        PlatformServer server = PlatformServer.StartLocal();
+        (UnityHost host, WhereToGoBackToProjectScanner where, ApiSystem api) = Selecting(server);
+        AssetInfo statue = Asset("Statue", 1000, 0, 50);
+        statue.materialWithTexture["M_Statue"].Textures["T_Statue"].textureSize = Path.Combine(Application.persistentDataPath, "Statue.png");
+        WriteFrameData("CameraA", 100000, 0, Asset("Rock", 50000, 1024, 200), statue);
+        PopulateAssetsToOptimize populate = where.SelectAssets.GetComponent<PopulateAssetsToOptimize>();
+        where.ProjectProfilingOptiError.SetActive(true);
+        where.ShowUIElement(where.ProjectProfilingOptiError);
+        host.RunFrames(10);
+
+        Assert.Equal(new[] { "SM_Rock", "SM_Statue" }, Rows(populate));
+        Assert.Equal("0", populate.parentAsset.transform.Find("Statue/Frame 59/2GB").GetComponent<TMP_Text>().text);
+        Assert.Equal("1 of 1 being Optimized. Camera total 0", populate.uploadAndWhatCamera.GetComponent<TMP_Text>().text);
+        Assert.False(populate.acceptButton.activeSelf);
+        Assert.True(populate.waitForSelectButton.activeSelf);
+    }
+
+    [Fact]
     public void J20_NoFrameDataIsAProfilingSuccess()
     {
         PlatformServer server = PlatformServer.StartLocal();
@@ -192,6 +212,14 @@ public class OptimiseTests
         Assert.Equal("Processing", saving.Text.GetComponent<TMP_Text>().text);
         Assert.True(host.RunUntil(() => saving.Text.GetComponent<TMP_Text>().text == "Check Folder"));
         Assert.Equal(new[] { "MyGame_CameraA.json", "MyGame_CameraB.json" }, Directory.GetFiles(saveFolder).Select(Path.GetFileName).OrderBy(f => f));
+
+        // A copy that the folder refuses leaves the button ready and the other copies made.
+        string refusing = Path.Combine(Application.persistentDataPath, "refusing");
+        Directory.CreateDirectory(Path.Combine(refusing, "MyGame_CameraA.json"));
+        System.Console.SetIn(new StringReader(refusing + "\n"));
+        upload.MakeJsonFileData();
+        Assert.True(host.RunUntil(() => saving.Text.GetComponent<TMP_Text>().text == "Check Folder"));
+        Assert.True(File.Exists(Path.Combine(refusing, "MyGame_CameraB.json")));
 
         // J21: from Cost the project is sent, followed and downloaded.
         where.ShowUIElement(where.Cost);
@@ -249,6 +277,13 @@ public class OptimiseTests
         Assert.True(host.RunUntil(() => row.downloadActive.GetComponent<Button>().interactable));
         host.RunFrames(1);
         Assert.Single(upload.thisProcessSystemList, r => r);
+
+        // Choices made again for a project still listed replace the older ones.
+        Directory.CreateDirectory(Path.Combine(Application.persistentDataPath, "SETUP", "MyGame"));
+        File.WriteAllText(Path.Combine(Application.persistentDataPath, "SETUP", "MyGame", "CameraA.json"), "[ ]");
+        where.ShowUIElement(where.Cost);
+        Assert.Equal("[ ]", File.ReadAllText(Path.Combine(Application.persistentDataPath, "projects", "MyGame", "CameraA.json")));
+        Assert.False(Directory.Exists(Path.Combine(Application.persistentDataPath, "SETUP")));
 
         AddNewProject kick = Scene.Add<AddNewProject>(Scene.Object("Kick", where.transform), null);
         kick.KickMeBack();

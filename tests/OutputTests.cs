@@ -59,9 +59,10 @@ public class OutputTests
         List<OptimizationOutputDoNext.FrameAsset> cameraA = FrameData("CameraA");
         OptimizationOutputDoNext.FrameAsset cpuBound = Assert.Single(cameraA);
         Assert.Equal(5, cpuBound.FrameNumber);
-        // 58 ms against the 30 fps budget is 24.7 ms over: the 5 heaviest assets count.
+        // 58 ms against the 30 fps budget is 24.7 ms over: the 5 heaviest assets count. Sign, with no
+        // polygon count, is left out.
         Assert.Equal(50000 + 20000 + 9000 + 7000 + 5000, cpuBound.OptiNeeded.Polygon.Number);
-        Assert.Equal(new[] { "Rock", "Tree", "Fence", "Bench", "Lamp", "Sign" }, cpuBound.OptiNeeded.Polygon.Assets.Select(a => a.actorName));
+        Assert.Equal(new[] { "Rock", "Tree", "Fence", "Bench", "Lamp" }, cpuBound.OptiNeeded.Polygon.Assets.Select(a => a.actorName));
         Assert.Equal(0, cpuBound.OptiNeeded.Texture.Number);
         OptimizationOutputDoNext.FrameAsset gpuBound = Assert.Single(FrameData("CameraB"));
         Assert.Equal(7, gpuBound.FrameNumber);
@@ -83,10 +84,23 @@ public class OutputTests
         Assert.Equal(("1", profile.location_id.ToString(), profile.stage_id.ToString()), where.OutputScreen.GetComponent<GetAllTheProfilesAvalable>().optionToIdMap[dropdown.options[1].text]);
 
         server.GiveCredits(1, 500);
+
+        // An upload that the platform refuses is sent again, not taken as sent.
+        StageProfile held = server.Profiles[0];
+        server.Profiles.Clear();
+        bool refused = false;
+        Application.LogCallback watch = (text, stack, type) => refused |= text.Contains("404");
+        Application.logMessageReceived += watch;
         where.ShowUIElement(where.OutputScreen);
+        Assert.True(host.RunUntil(() => refused, 60));
+        Application.logMessageReceived -= watch;
+        server.Profiles.Add(held);
 
         Assert.True(host.RunUntil(() => where.ProjectProfilingOptiError.activeSelf, 60));
         AssertFrameData(where);
+        // House's texture without a width_height size is skipped: each camera is sent once.
+        host.RunFrames(200);
+        Assert.Equal(2, server.Jobs());
     }
 
     [Fact]

@@ -51,6 +51,7 @@ public class RemoteExecutionTests
             Dictionary<string, object> answer = Run(remote, "print(6*7)", "ExecuteStatement");
             Assert.True((bool)answer["success"]);
             Assert.Contains("42", (string)((Dictionary<string, object>)((List<object>)answer["output"])[0])["output"]);
+            Assert.Equal(20001, ((string)((Dictionary<string, object>)((List<object>)Run(remote, "print('x' * 20000)", "ExecuteStatement")["output"])[0])["output"]).Length);
             Assert.False((bool)Run(remote, "1/0", "ExecuteStatement")["success"]);
             Assert.Throws<Exception>(() => Run(remote, "1/0", "ExecuteStatement", true));
             remote.CloseCommandConnection();

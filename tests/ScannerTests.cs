@@ -193,6 +193,13 @@ public class ScannerTests
         host.RunFrames(2);
         Assert.True(uefn.NewDownloadButton.activeSelf);
         Assert.False(uefn.theErrorWords.activeSelf);
+
+        // A path changed to one without the file takes the way on back.
+        uefn.UEFNLocationField.text = Path.Combine(Application.persistentDataPath, "Verse", "Missing");
+        host.RunFrames(2);
+        Assert.True(uefn.theErrorWords.activeSelf);
+        Assert.False(uefn.NewDownloadButton.activeSelf);
+        Assert.True(uefn.DownloadButton.activeSelf);
     }
 
     public static System.Collections.IEnumerator Then(System.Collections.IEnumerator routine, Action done)

@@ -335,7 +335,7 @@ public class ScreenTests
 
         UnityHost.GetField<TMP_InputField>(settings, "newPasswordInputField").text = "changed-1";
         UnityHost.GetField<TMP_InputField>(settings, "newPasswordConfirmInputField").text = "changed-1";
-        UnityHost.GetField<TMP_InputField>(settings, "newPassword").text = "changed-1";
+        UnityHost.GetField<TMP_InputField>(settings, "newPassword").text = "not-the-new-one";
         settings.OnClickResetPassword();
         GameObject success = UnityHost.GetField<GameObject>(settings, "textPassswordSuccessMessage");
         GameObject failure = UnityHost.GetField<GameObject>(settings, "textPassswordWarningMessage");

@@ -173,7 +173,9 @@ public class UnrealTests
         string package = DownloadedPackage();
         where.ProfilingScreen0401.SetActive(true);
         StageProfiling stage = where.ProfilingScreen0401.GetComponent<StageProfiling>();
+        host.RunFrames(1);
         stage.ProfilingProgressBar();
+        Assert.False(stage.theNewButton.activeSelf);
 
         Assert.True(host.RunUntil(() => api.systemProjectLocation == package && Csvs(package).Length == 1));
         Assert.Equal(Path.Combine(package, "Content", "Test", "FTEST_Profiler_UE5.umap"), api.systemProjectMapLocation);
@@ -187,6 +189,12 @@ public class UnrealTests
         Assert.True(host.RunUntil(() => camera.theButton.GetComponent<UnityEngine.UI.Button>().interactable));
         Assert.Equal(2, Csvs(package).Length);
         Assert.Contains("FTEST_Screen_UE5.umap", File.ReadAllText(Path.Combine(Path.GetDirectoryName(package), "CameraProfiler.bat")));
+
+        // The script's temp file line takes the temp file location.
+        string cameraScript = Path.Combine(package, "PythonScripts", "Stage", "Camera_Profiler.py");
+        File.WriteAllText(cameraScript, "mapLocation = ''\ntempFileLocation = ''\n");
+        camera.MakeTheFileUpdates(cameraScript, api.unrealLocation, package, api.systemProjectMapLocation, Path.Combine(package, "temp.txt"));
+        Assert.Equal("tempFileLocation = '" + Path.Combine(package, "temp.txt") + "'", File.ReadAllLines(cameraScript)[1]);
     }
 
     [Fact]
@@ -223,21 +231,29 @@ public class UnrealTests
         (string unreal, string project, string map) = Unreal();
         string marker = Path.Combine(Application.persistentDataPath, "ran.txt");
         string script = Path.Combine(Application.persistentDataPath, "mark.py");
-        File.WriteAllText(script, "import sys\nopen(sys.argv[0].replace('mark.py', 'ran.txt'), 'a').write(sys.argv[1] + '|' + sys.argv[2] + '\\n')\n");
+        // The editor writes more than a pipe holds: each run reads it while it waits.
+        File.WriteAllText(script, "import sys\nopen(sys.argv[0].replace('mark.py', 'ran.txt'), 'a').write(sys.argv[1] + '|' + sys.argv[2] + '\\n')\nprint('x' * 200000)\n");
         string folder = Path.GetDirectoryName(project);
 
         string bat = Path.Combine(folder, "runner.bat");
-        ThisImportToUnrealSystemThatRuns.ThisImportToUnrealSystemRun(bat, unreal, project, map, script);
-        ThisMakeMaterialAndMeshInUnrealSystemRuns.MakeMaterialAndMeshInUnrealSystemRun(bat, unreal, project, map, script);
-        CameraTestProcessSceneCameraFileSplit.CameraTestProcessSceneCameraFileSplitStart(unreal, project, map, script);
+        System.Threading.Tasks.Task runners = System.Threading.Tasks.Task.Run(() =>
+        {
+            ThisImportToUnrealSystemThatRuns.ThisImportToUnrealSystemRun(bat, unreal, project, map, script);
+            ThisMakeMaterialAndMeshInUnrealSystemRuns.MakeMaterialAndMeshInUnrealSystemRun(bat, unreal, project, map, script);
+            CameraTestProcessSceneCameraFileSplit.CameraTestProcessSceneCameraFileSplitStart(unreal, project, map, script);
+            ThisCameraProfilerThatRuns.ThisCameraProfilerRun(unreal, folder, map, script);
+        });
+        Assert.True(runners.Wait(TimeSpan.FromSeconds(60)));
         System.Diagnostics.Process unrealRun = SceneProfiler.SceneProfilerStart(unreal, project, map, script);
         Assert.False(unrealRun.HasExited && unrealRun.ExitCode != 0);
         Assert.StartsWith("UnrealEditor " + project + " " + map, unrealRun.StandardOutput.ReadLine());
+        unrealRun.StandardOutput.ReadToEnd();
         unrealRun.WaitForExit();
 
         string[] runs = File.ReadAllLines(marker);
-        Assert.Equal(3, runs.Length);
-        Assert.All(runs, run => Assert.Equal(project + "|" + map, run));
+        Assert.Equal(4, runs.Length);
+        Assert.All(runs.Take(3), run => Assert.Equal(project + "|" + map, run));
+        Assert.Equal(Path.Combine(folder, "Profiler_UE5.uproject") + "|" + map, runs[3]);
         Assert.Equal(4, Directory.GetFiles(folder, "*.bat").Length);
     }
 }

@@ -142,6 +142,14 @@ public class PlatformServer
         }
     }
 
+    public int Jobs()
+    {
+        lock (gate)
+        {
+            return jobs.Count;
+        }
+    }
+
     public bool Queued(int assetId)
     {
         lock (gate)

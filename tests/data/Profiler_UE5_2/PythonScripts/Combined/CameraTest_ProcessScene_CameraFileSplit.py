@@ -22,6 +22,10 @@ cameras = {
     "CameraA": ({5: (58.0, 55.0, 20.0)}, {"5": {name: asset(name, polygons) for name, polygons in heavy}}),
     "CameraB": ({7: (45.0, 20.0, 44.0)}, {"7": {"House": asset("House", 80000)}}),
 }
+# Sign's entry has no PolygonCount, and one of House's textures has a size that is not width_height.
+del cameras["CameraA"][1]["5"]["Sign"]["PolygonCount"]
+house = cameras["CameraB"][1]["7"]["House"]["materialWithTexture"]["M_House"]
+house["T_House_Mask"] = dict(house["T_House"], textureName="T_House_Mask", textureSize="Mask")
 for camera, (slow, frames) in cameras.items():
     time.sleep(0.05)
     profile_csv.write(sys.argv[1], camera, slow=slow)
