@@ -159,7 +159,6 @@ public class StageProfiling : MonoBehaviour
     }
     public void RunProfiler(string unrealLocation, string projectLocation, string mapLocation)
     {
-        String[] theFolders = Directory.GetDirectories(Path.Join(Application.persistentDataPath, "Profiler"), "*", SearchOption.TopDirectoryOnly);
         string projectFileLocation = Path.Combine(projectLocation, "Profiler_UE5.uproject");
         string pythonScript = Path.Combine(projectLocation, "PythonScripts", "Combined", "Scene_Profiler.py");
 

@@ -167,10 +167,6 @@ public class ProjectProfiling : MonoBehaviour
 
     public void RunProfiler(string unrealLocation, string projectLocation, string mapLocation)
     {
-        var theProfilerDirectory = System.IO.Path.Join(Application.persistentDataPath, "Profiler");
-
-        string[] dirs = Directory.GetDirectories(theProfilerDirectory, "*", SearchOption.TopDirectoryOnly);
-
         string thePythonScriptCheck = Path.Combine(projectLocation, "PythonScripts", "Combined", "Scene_Profiler_Test.py");
 
         ThisSceneProfilerCheckUnreal.ThisSceneProfilerCheckUnrealRun(unrealLocation, projectLocation, mapLocation, thePythonScriptCheck);
