@@ -210,43 +210,7 @@ public class PopulateAssetsToOptimize : MonoBehaviour
 
     public int CalculateTotalTextureSize(OptimizationOutputDoNext.AssetInfo asset)
     {
-      int theTotalTextureSize = 0;
-      Dictionary<string,int> theListOfSizes = new Dictionary<string, int>();
-
-      foreach (KeyValuePair<string, OptimizationOutputDoNext.MaterialWithTexture> material in asset.materialWithTexture)
-      {
-        foreach (KeyValuePair<string, OptimizationOutputDoNext.TextureInfo> image in material.Value.Textures)
-        {
-          string size = image.Value.textureSize;
-          string[] sizes = size.Split('_'); // store the sizes in string array
-          if(sizes.Length == 2)
-          {
-            int x = int.Parse(sizes[0]) * int.Parse(sizes[1]);
-            theTotalTextureSize = theTotalTextureSize + x;
-          }
-          else
-          {
-            try
-            {
-              using (System.Drawing.Image theImage = System.Drawing.Image.FromFile(size))
-              {
-                string width = theImage.Width.ToString();
-                string height = theImage.Height.ToString();
-                Console.WriteLine("Width: " + width + ", Height: " + height);
-                sizes = new string[] { width, height };
-                int x = int.Parse(sizes[0]) * int.Parse(sizes[1]);
-                theTotalTextureSize = theTotalTextureSize + x;
-              }
-            }
-            catch
-            {
-              // An unreadable image counts as no size, as in GetPerTextureSizes.
-            }
-          }
-        }
-      }
-      
-      return theTotalTextureSize;
+      return GetPerTextureSizes(asset).Values.Sum();
     }
 
     public void AddToTheListOfNotToAdd(OptimizationOutputDoNext.AssetInfo theAsset, GameObject Image1, GameObject Image2, GameObject selfGameObject)
@@ -373,16 +337,6 @@ public class PopulateAssetsToOptimize : MonoBehaviour
         }
 
         aTargetUnmet = aTargetUnmet || PolygonNumber > 0;
-        if(aTargetUnmet)
-        {
-          acceptButton.SetActive(false);
-          waitForSelectButton.SetActive(true);
-        }
-        else
-        {
-          acceptButton.SetActive(true);
-          waitForSelectButton.SetActive(false);
-        }
 
         foreach (OptimizationOutputDoNext.AssetInfo t in textureAssetList)
         {
