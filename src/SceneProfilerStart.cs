@@ -1,0 +1,15 @@
+using UnityEngine;
+
+public class SceneProfilerStart : MonoBehaviour
+{
+    // Start is called before the first frame update
+    void Start()
+    {
+    }
+
+    // Update is called once per frame
+    void Update()
+    {
+        
+    }
+}
