@@ -9,8 +9,7 @@ public class Profiler
 
     public Profiler(string unrealLocation, string projectLocation, string mapLocation, string pythonScript)
     {
-        string unrealLocation2 = unrealLocation.Trim();
-        this.UnrealLocation = unrealLocation2.Replace("\\", "/") + "/Engine/Binaries/Win64/UnrealEditor.exe";
+        this.UnrealLocation = unrealLocation.Trim().Replace("\\", "/") + "/Engine/Binaries/Win64/UnrealEditor.exe";
         this.ProjectLocation = projectLocation.Replace("\\", "/");
         this.MapLocation = mapLocation.Replace("\\", "/");
         this.PythonScript = pythonScript.Replace("\\", "/");

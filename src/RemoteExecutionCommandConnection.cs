@@ -50,7 +50,7 @@ public class RemoteExecutionCommandConnection : MonoBehaviour
 
     private RemoteExecutionMessage ReceiveMessage(string expectedType)
     {
-        var dataBuffer = new byte[8192];
+        var dataBuffer = new byte[DefaultConfig.ReceiveBufferSize];
         var received = new List<byte>();
         int bytesRead;
 

@@ -31,25 +31,18 @@ public class SceneProfilerStartUnrealProfiler
 
         char[] whitespaceChars = { ' ', '\t', '\n', '\r', '\u00A0', '\u200B' };
 
-        string test_unrealLocation = this.UnrealLocation.TrimEnd(whitespaceChars);
+        string trimmedUnrealLocation = this.UnrealLocation.TrimEnd(whitespaceChars);
 
-        string unrealLocation2 = Path.Combine(test_unrealLocation, "Engine", "Binaries", "Win64", "UnrealEditor.exe");
+        string editorLocation = Path.Combine(trimmedUnrealLocation, "Engine", "Binaries", "Win64", "UnrealEditor.exe").Replace("\\", "/");
 
-        string unrealLocation2_new = unrealLocation2.Replace("\\", "/");
+        string projectFileLocation = this.ProjectLocation.Replace("\\", "/") + "/Profiler_UE5.uproject";
 
-        
-        byte[] bytes = System.Text.Encoding.UTF8.GetBytes(unrealLocation2_new);
-        string unrealLocation3 = System.Text.Encoding.UTF8.GetString(bytes);
+        string mapFileLocation = this.MapLocation.Replace("\\", "/");
 
-
-        string projectLocation2 = this.ProjectLocation.Replace("\\", "/") + "/Profiler_UE5.uproject";
-
-        string mapLocation2 = this.MapLocation.Replace("\\", "/");
-
-        string pythonScript2 = "'" + BatchSafe(this.PythonScript.Replace("\\", "/")) + "'";
+        string quotedPythonScript = "'" + BatchSafe(this.PythonScript.Replace("\\", "/")) + "'";
 
         string scriptContent =
-            "\"" + BatchSafe(unrealLocation3) + "\" \"" + BatchSafe(projectLocation2) + "\" \"" + BatchSafe(mapLocation2) + "\" " + "-ExecCmds=\"py " + pythonScript2 + "; Quit\"" + " -nosound -unattended -usefixedtimestep 24";
+            "\"" + BatchSafe(editorLocation) + "\" \"" + BatchSafe(projectFileLocation) + "\" \"" + BatchSafe(mapFileLocation) + "\" " + "-ExecCmds=\"py " + quotedPythonScript + "; Quit\"" + " -nosound -unattended -usefixedtimestep 24";
         
         File.WriteAllText(scriptPath, scriptContent);
 
@@ -89,24 +82,18 @@ public class SceneProfilerStartUnrealProfiler
 
         char[] whitespaceChars = { ' ', '\t', '\n', '\r', '\u00A0', '\u200B' };
 
-        string test_unrealLocation = this.UnrealLocation.TrimEnd(whitespaceChars);
+        string trimmedUnrealLocation = this.UnrealLocation.TrimEnd(whitespaceChars);
 
-        string unrealLocation2 = Path.Combine(test_unrealLocation, "Engine", "Binaries", "Win64", "UnrealEditor.exe");
+        string editorLocation = Path.Combine(trimmedUnrealLocation, "Engine", "Binaries", "Win64", "UnrealEditor.exe").Replace("\\", "/");
 
-        string unrealLocation2_new = unrealLocation2.Replace("\\", "/");
+        string projectFileLocation = this.ProjectLocation.Replace("\\", "/") + "/Profiler_UE5.uproject";
 
+        string mapFileLocation = this.MapLocation.Replace("\\", "/");
 
-        byte[] bytes = System.Text.Encoding.UTF8.GetBytes(unrealLocation2_new);
-        string unrealLocation3 = System.Text.Encoding.UTF8.GetString(bytes);
-
-        string projectLocation2 = this.ProjectLocation.Replace("\\", "/") + "/Profiler_UE5.uproject";
-
-        string mapLocation2 = this.MapLocation.Replace("\\", "/");
-
-        string pythonScript2 = "'" + BatchSafe(this.PythonScript.Replace("\\", "/")) + "'";
+        string quotedPythonScript = "'" + BatchSafe(this.PythonScript.Replace("\\", "/")) + "'";
 
         string scriptContent = 
-            "\"" + BatchSafe(unrealLocation3) + "\" \"" + BatchSafe(projectLocation2) + "\" \"" + BatchSafe(mapLocation2) + "\" " + "-ExecCmds=\"py " + pythonScript2 + "; Quit\"" + " -nosound -unattended -usefixedtimestep 24";
+            "\"" + BatchSafe(editorLocation) + "\" \"" + BatchSafe(projectFileLocation) + "\" \"" + BatchSafe(mapFileLocation) + "\" " + "-ExecCmds=\"py " + quotedPythonScript + "; Quit\"" + " -nosound -unattended -usefixedtimestep 24";
 
         File.WriteAllText(scriptPath, scriptContent);
 

@@ -225,10 +225,10 @@ public class SettingsButtons : MonoBehaviour
 
 
 
-            string newPassword2 = newPasswordInputField.text;
+            string theNewPassword = newPasswordInputField.text;
             string theEmail = theManager.GetComponent<ApiSystem>().email;
             string oneTimeLogin = theManager.GetComponent<ApiSystem>().oneTimeLogin;
-            theManager.GetComponent<ApiSystem>().PasswordResetClicked(theEmail, oneTimeLogin, newPassword2, textPassswordSuccessMessage, textPassswordWarningMessage);
+            theManager.GetComponent<ApiSystem>().PasswordResetClicked(theEmail, oneTimeLogin, theNewPassword, textPassswordSuccessMessage, textPassswordWarningMessage);
             textPassswordSuccessMessage.gameObject.SetActive(false);
         }
     }

@@ -1189,15 +1189,15 @@ public class OptimizationOutputDoNext : MonoBehaviour
         float theSlompage = (theFrameDuration * 0f);
         float theTotalFrameDuration = (theFrameDuration - theSlompage) * 1000f;
 
-        foreach (KeyValuePair<string, Dictionary<string, string>> keyValuePair1 in theClientProfilingData)
+        foreach (KeyValuePair<string, Dictionary<string, string>> keyValuePair in theClientProfilingData)
         {
-            var theKey = keyValuePair1.Key;
+            var theKey = keyValuePair.Key;
 
             try
             {
                 int frameNumber = int.Parse(theKey);
 
-                var theData = keyValuePair1.Value;
+                var theData = keyValuePair.Value;
 
                 if (theData.ContainsKey("FrameTime") == false)
                 {
@@ -1236,8 +1236,7 @@ public class OptimizationOutputDoNext : MonoBehaviour
             }
         }
 
-        OptimizationOutputDoNext script = this;
-        script.boundFrames = new Dictionary<string, object>
+        boundFrames = new Dictionary<string, object>
         {
             { "cpuBound", theCpuFramesOver },
             { "gpuBound", theGpuFramesOver }

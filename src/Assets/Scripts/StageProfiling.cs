@@ -170,7 +170,7 @@ public class StageProfiling : MonoBehaviour
     public void MakeTheFileUpdates(string thePythonScript, string unrealLocation, string projectLocation, string mapLocation, string pythonScript, string tempFileLocation, string cameraName)
     {
 
-        List<string> fileLines0 = new List<string>();
+        List<string> fileLines = new List<string>();
         string[] theFiles = File.ReadAllLines(thePythonScript);
 
         foreach (var line in theFiles)
@@ -208,9 +208,9 @@ public class StageProfiling : MonoBehaviour
                 theLine = string.Format("cameraName = '{0}'", cameraName);
             }
 
-            fileLines0.Add(theLine);
+            fileLines.Add(theLine);
         }
-        File.WriteAllLines(thePythonScript, fileLines0);
+        File.WriteAllLines(thePythonScript, fileLines);
     }
 
 

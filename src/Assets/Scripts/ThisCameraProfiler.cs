@@ -49,11 +49,9 @@ public class ThisCameraProfiler
         // Get the uproject file path from project location variable
         string unrealLocation = UnrealLocation + "/Engine/Binaries/Win64/UnrealEditor.exe";
         string projectLocation = Path.Combine(ProjectLocation, "Profiler_UE5.uproject");
-        string mapLocation = MapLocation;
-        string PythonLoca = PythonScript;
 
         // Build the command to execute the Python script
-        string command = "\"" + unrealLocation + "\" \"" + projectLocation + "\" \"" + mapLocation + "\" -ExecCmds=\"py '" + PythonLoca + "'; Quit\" -nosound -unattended -usefixedtimestep 30";
+        string command = "\"" + unrealLocation + "\" \"" + projectLocation + "\" \"" + MapLocation + "\" -ExecCmds=\"py '" + PythonScript + "'; Quit\" -nosound -unattended -usefixedtimestep 30";
 
         // Write the command to the batch file
         File.WriteAllText(batchFilePath, command);

@@ -219,12 +219,12 @@ public class ApiSystem : MonoBehaviour
     {
         email = sentEmail;
         password = sentPassword;
-        string email1 = UnityWebRequest.EscapeURL(email);
-        string password1 = UnityWebRequest.EscapeURL(password);
-        Debug.Log($"{apiURL}/login/?email={email1}");
+        string escapedEmail = UnityWebRequest.EscapeURL(email);
+        string escapedPassword = UnityWebRequest.EscapeURL(password);
+        Debug.Log($"{apiURL}/login/?email={escapedEmail}");
         WWWForm form = new WWWForm();
-        form.AddField("email", email1);
-        form.AddField("password", password1);
+        form.AddField("email", escapedEmail);
+        form.AddField("password", escapedPassword);
         using (UnityWebRequest www = UnityWebRequest.Post(apiURL+"/login/", form))
         {
             yield return www.SendWebRequest();
@@ -278,11 +278,11 @@ public class ApiSystem : MonoBehaviour
 
     public IEnumerator UserPuttingNewPayments(GameObject theWordsToTell)
     {
-        string email1 = UnityWebRequest.EscapeURL(email).ToLower();
-        string password1 = UnityWebRequest.EscapeURL(password);
+        string escapedEmail = UnityWebRequest.EscapeURL(email).ToLower();
+        string escapedPassword = UnityWebRequest.EscapeURL(password);
         WWWForm form = new WWWForm();
-        form.AddField("email", email1);
-        form.AddField("password", password1);
+        form.AddField("email", escapedEmail);
+        form.AddField("password", escapedPassword);
 
         string url = $"{apiURL}/web/login";
 
@@ -958,7 +958,7 @@ public class ApiSystem : MonoBehaviour
             }
             else
             {
-                string file1 = Application.persistentDataPath + "/Profiler/FULL_DOWNLOAD.txt";
+                string fullDownloadFile = Application.persistentDataPath + "/Profiler/FULL_DOWNLOAD.txt";
                 Debug.Log(www.downloadHandler.text);
 
 
@@ -973,7 +973,7 @@ public class ApiSystem : MonoBehaviour
                         doneCheckingDownloadProfiler = true;
                         installed = true;
 
-                        if (!File.Exists(file1))
+                        if (!File.Exists(fullDownloadFile))
                         {
                             doneCheckingDownloadProfiler = true;
                             installed = false;
@@ -1114,7 +1114,6 @@ public class ApiSystem : MonoBehaviour
             if (webRequest.result == UnityWebRequest.Result.Success)
             {
                 Debug.Log(webRequest.downloadHandler.text);
-                byte[] response = webRequest.downloadHandler.data;
             }
             else
             {
@@ -1194,8 +1193,6 @@ public class ApiSystem : MonoBehaviour
             else
             {
                 Debug.Log(webRequest.downloadHandler.text);
-                byte[] response = webRequest.downloadHandler.data;
-                var responseString = webRequest.downloadHandler.text;
             }
         }
     }
@@ -1248,7 +1245,6 @@ public class ApiSystem : MonoBehaviour
             {
 
                 Debug.Log(webRequest.downloadHandler.text);
-                byte[] response = webRequest.downloadHandler.data;
 
                 thisProductID = webRequest.downloadHandler.text;
 
@@ -1286,7 +1282,6 @@ public class ApiSystem : MonoBehaviour
             else
             {
                 Debug.Log(webRequest.downloadHandler.text);
-                byte[] response = webRequest.downloadHandler.data;
 
                 thisProjectID = webRequest.downloadHandler.text;
             }
@@ -1331,7 +1326,6 @@ public class ApiSystem : MonoBehaviour
             {
 
                 Debug.Log(webRequest.downloadHandler.text);
-                byte[] response = webRequest.downloadHandler.data;
 
                 thisAssetID = webRequest.downloadHandler.text;
 
@@ -1375,7 +1369,6 @@ public class ApiSystem : MonoBehaviour
             {
 
                 Debug.Log(webRequest.downloadHandler.text);
-                byte[] response = webRequest.downloadHandler.data;
 
                 LODResponse lodResponse = JsonUtility.FromJson<LODResponse>(webRequest.downloadHandler.text);
                 thisLodID = lodResponse.lod_info_id.ToString(); ;
@@ -1618,8 +1611,8 @@ public class ApiSystem : MonoBehaviour
                 url += "&Slot=" + slot;
                 string size = textureInfo["size"];
                 url += "&Size=" + size;
-                string textureNamee = textureInfo["name"];
-                url += "&Texture_Name=" + textureNamee;
+                string textureName = textureInfo["name"];
+                url += "&Texture_Name=" + textureName;
                 string materialName = textureInfo["material_name"];
                 url += "&Material_Name=" + materialName;
 
@@ -1644,7 +1637,6 @@ public class ApiSystem : MonoBehaviour
                 {
 
                     Debug.Log(webRequest.downloadHandler.text);
-                    byte[] response = webRequest.downloadHandler.data;
 
                 }
 
@@ -1680,7 +1672,6 @@ public class ApiSystem : MonoBehaviour
             {
 
                 Debug.Log(webRequest.downloadHandler.text);
-                byte[] response = webRequest.downloadHandler.data;
                 var responseString = webRequest.downloadHandler.text;
 
                 Dictionary<string, object> responseToPass = JsonConvert.DeserializeObject<Dictionary<string, object>>(responseString);
@@ -1724,7 +1715,6 @@ public class ApiSystem : MonoBehaviour
         else
         {
             Debug.Log(": Received: " + webRequest.downloadHandler.text);
-            var response = webRequest.downloadHandler.text;
             CompanyDetails companyDetails = JsonUtility.FromJson<CompanyDetails>(webRequest.downloadHandler.text);
 
             onReceived?.Invoke(companyDetails?.company_name);
@@ -1771,7 +1761,6 @@ public class ApiSystem : MonoBehaviour
             else
             {
                 Debug.Log(": Received: " + webRequest.downloadHandler.text);
-                var response = webRequest.downloadHandler.text;
 
                 AssetStatus assetStatus = JsonUtility.FromJson<AssetStatus>(webRequest.downloadHandler.text);
                 string theReturn = "true";
@@ -1883,7 +1872,7 @@ public class ApiSystem : MonoBehaviour
             //Lets us know how much we are doing on the slider
             if (i > 0)
             {
-                float precentageOfRound = Mathf.Round((float)i / (float)lodNumbers.Count * 100) / 100;
+                float precentageOfRound = Mathf.Round((float)i / lodNumbers.Count * 100) / 100;
 
                 progressBar.GetComponent<Slider>().value = precentageOfRound;
                 precentage.GetComponent<TMP_Text>().text = $"{precentageOfRound * 100}%";
@@ -2036,7 +2025,7 @@ public class ApiSystem : MonoBehaviour
                     //For each texture in the material
                     foreach (var texture in material.Value.Textures)
                     {
-                        var processInfo2 = new Dictionary<string, string>();
+                        var textureInfo = new Dictionary<string, string>();
 
                         int resizeInt = 0;
                         try
@@ -2048,13 +2037,13 @@ public class ApiSystem : MonoBehaviour
                         {
                             resizeInt = 1024; // If the above fails, then set it to 1024
                         }
-                        processInfo2["slot"] = texture.Value.textureParam.ToLower();
-                        processInfo2["size"] = resizeInt.ToString();
-                        processInfo2["resize_type"] = "Resize";
-                        processInfo2["name"] = texture.Value.textureName;
-                        processInfo2["material_name"] = material.Key;
+                        textureInfo["slot"] = texture.Value.textureParam.ToLower();
+                        textureInfo["size"] = resizeInt.ToString();
+                        textureInfo["resize_type"] = "Resize";
+                        textureInfo["name"] = texture.Value.textureName;
+                        textureInfo["material_name"] = material.Key;
 
-                        thisSetOfProcesses[texture.Value.textureParam.ToLower()] = processInfo2;
+                        thisSetOfProcesses[texture.Value.textureParam.ToLower()] = textureInfo;
                         uploadCounter++;
                         uploadOrder[uploadCounter] = texture.Value.textureParam.ToLower();
                     }
@@ -2064,10 +2053,10 @@ public class ApiSystem : MonoBehaviour
 
 
             //For the return types
-            var processInfo1 = new Dictionary<string, string>();
-            processInfo1["ReturnMeshType"] = ".fbx";
-            processInfo1["ReturnTextureType"] = ".png";
-            thisSetOfProcesses["Return"] = processInfo1;
+            var returnInfo = new Dictionary<string, string>();
+            returnInfo["ReturnMeshType"] = ".fbx";
+            returnInfo["ReturnTextureType"] = ".png";
+            thisSetOfProcesses["Return"] = returnInfo;
             uploadCounter++;
             uploadOrder[uploadCounter] = "Return";
 

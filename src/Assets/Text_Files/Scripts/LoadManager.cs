@@ -13,7 +13,7 @@ public class LoadManager : MonoBehaviour
 
     void Start()
     {
-        DontDestroyOnLoad((GameObject)self);
+        DontDestroyOnLoad(self);
         SceneManager.LoadScene("Login");
     }
 

@@ -48,15 +48,13 @@ public class OpenProjectLocation : MonoBehaviour
             for (int i = 0; i < FileBrowser.Result.Length; i++)
                 Debug.Log(FileBrowser.Result[i]);
 
-            string returnedDirectoryTemp = FileBrowser.Result[0];
-            returnedDirectory = returnedDirectoryTemp;
-            GameObject textTemp = texts;
-            textTemp.GetComponent<TMP_InputField>().text = returnedDirectoryTemp;
+            returnedDirectory = FileBrowser.Result[0];
+            texts.GetComponent<TMP_InputField>().text = returnedDirectory;
 
-            FolderSearch theManagerTemp = projectScannerCanvas.GetComponent<FolderSearch>();
-            theManagerTemp.UprojectPath = returnedDirectoryTemp;
-            theManagerTemp.GetTheUProjectFile();
-            theManagerTemp.GetTheUEMaps();
+            FolderSearch folderSearch = projectScannerCanvas.GetComponent<FolderSearch>();
+            folderSearch.UprojectPath = returnedDirectory;
+            folderSearch.GetTheUProjectFile();
+            folderSearch.GetTheUEMaps();
         }
     }
 }

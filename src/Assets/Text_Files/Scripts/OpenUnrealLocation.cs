@@ -48,10 +48,8 @@ public class OpenUnrealLocation : MonoBehaviour
             for (int i = 0; i < FileBrowser.Result.Length; i++)
                 Debug.Log(FileBrowser.Result[i]);
 
-            string returnedDirectoryTemp = FileBrowser.Result[0];
-            returnedDirectory = returnedDirectoryTemp;
-            GameObject textTemp = texts;
-            textTemp.GetComponent<TMP_InputField>().text = returnedDirectoryTemp;
+            returnedDirectory = FileBrowser.Result[0];
+            texts.GetComponent<TMP_InputField>().text = returnedDirectory;
         }
     }
 }
