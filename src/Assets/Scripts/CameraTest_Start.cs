@@ -13,8 +13,8 @@ public class CameraTest_Start
     {
         unrealLocation = unrealLocation.Trim();
 
-        string unrealLocationOriginal = unrealLocation + "/Engine/Binaries/Win64/UnrealEditor.exe";
-        UnrealLocation = unrealLocationOriginal.Replace("\\", "/");
+        string editorLocation = unrealLocation + "/Engine/Binaries/Win64/UnrealEditor.exe";
+        UnrealLocation = editorLocation.Replace("\\", "/");
         this.ProjectLocation = projectLocation.Replace("\\", "/");
         MapLocation = mapLocation.Replace("\\", "/");
         PythonScript = pythonScript.Replace("\\", "/");

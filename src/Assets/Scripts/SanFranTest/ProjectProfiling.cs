@@ -156,11 +156,11 @@ public class ProjectProfiling : MonoBehaviour
         }
 
         string unrealLocation = theManager.GetComponent<ApiSystem>().unrealLocation;
-        string projectLocation = Path.Combine(unrealProjectLocation, "Content", "Test", "FTEST_Profiler_UE5.umap");
+        string mapLocation = Path.Combine(unrealProjectLocation, "Content", "Test", "FTEST_Profiler_UE5.umap");
         theManager.GetComponent<ApiSystem>().systemProjectLocation = unrealProjectLocation;
-        theManager.GetComponent<ApiSystem>().systemProjectMapLocation = projectLocation;
+        theManager.GetComponent<ApiSystem>().systemProjectMapLocation = mapLocation;
 
-        RunProfiler(unrealLocation, unrealProjectLocation, projectLocation);
+        RunProfiler(unrealLocation, unrealProjectLocation, mapLocation);
 
         yield return null;
     }

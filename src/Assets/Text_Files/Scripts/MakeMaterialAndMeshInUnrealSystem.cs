@@ -18,10 +18,10 @@ public class MakeMaterialAndMeshInUnrealSystem
         batLocation = batLocation.Replace("\\", "/");
         this.BatLocation = batLocation;
 
-        string temp = unrealLocation.Trim();
-        temp = temp.Replace("\\", "/");
-        temp = temp + "/Engine/Binaries/Win64/UnrealEditor.exe";
-        UnrealLocation = temp;
+        string editorLocation = unrealLocation.Trim();
+        editorLocation = editorLocation.Replace("\\", "/");
+        editorLocation = editorLocation + "/Engine/Binaries/Win64/UnrealEditor.exe";
+        UnrealLocation = editorLocation;
         this.ProjectLocation = projectLocation.Replace("\\", "/");
         this.MapLocation = mapLocation.Replace("\\", "/");
         this.PythonScript = pythonScript.Replace("\\", "/");
