@@ -249,15 +249,15 @@ public class PopulateAssetsToOptimize : MonoBehaviour
       // remove the assets
         foreach (GameObject child in theListOfAssetsThatShowUp)  
         {
-          bool a = true;
+          bool shouldDestroy = true;
           foreach (GameObject checker in theListOfAssetsThatShowUpButAreNotForOptimization)  
           {
             if(child.name == checker.name)
             {
-              a = false;
+              shouldDestroy = false;
             }
           }
-          if(a)
+          if(shouldDestroy)
           {
             Destroy(child);
           }
@@ -266,7 +266,7 @@ public class PopulateAssetsToOptimize : MonoBehaviour
       foreach (OptimizationOutputDoNext.AssetInfo a in theAssets)
       {
         
-        GameObject newClone = Instantiate(container, parentAsset.transform) as GameObject;
+        GameObject newClone = Instantiate(container, parentAsset.transform);
         newClone.GetComponent<theAssetInfo>().theAsset = a;
         theListOfAssetsThatShowUp.Add(newClone);
         int childCount = newClone.transform.childCount;
